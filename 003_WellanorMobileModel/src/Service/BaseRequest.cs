@@ -1,0 +1,23 @@
+using System.Runtime.Serialization;
+
+namespace Wellanor.Mobile.Model.Service
+{
+    /// <summary>
+    /// Common request fields; Device is optional, every other member is expected.
+    /// </summary>
+    [DataContract]
+    public class BaseRequest
+    {
+        public BaseRequest()
+        {}
+
+        [DataMember]
+        public User User { get; set; }
+
+        [DataMember]
+        public Identification Identification { get; set; }
+
+        [DataMember(IsRequired = false)]
+        public Device Device { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Wellanor.Mobile.UI.Config
+{
+    /// <summary>
+    /// Source the configuration is loaded from.
+    /// </summary>
+    public enum ConfigLoadingType
+    {
+        Server,
+        LocalStorage,
+        ForceLocalStorage
+    }
+}

@@ -1,0 +1,53 @@
+using Wellanor.Mobile.Model;
+using Wellanor.Mobile.UI.Data;
+using Wellanor.Mobile.UI.Sessions;
+
+using System;
+using System.Xml;
+using System.Xml.Linq;
+
+namespace Wellanor.Mobile.UI.Locations
+{
+    /// <summary>
+    /// Position message that can also be appended to another message.
+    /// </summary>
+    public class Location : ISimpleXmlMessage
+    {
+        public const string MESSAGETYPENAME = "wellanor.location.v1.0";
+
+        public Location(double latitude, double longitude, DateTime timestamp)
+        {
+            Latitude = latitude;
+            Longitude = longitude;
+            Timestamp = timestamp;
+        }
+
+        public double Latitude { get; }
+
+        public double Longitude { get; }
+
+        public DateTime Timestamp { get; }
+
+        public XDocument GetXmlDocument()
+        {
+            // ToString() uses the current culture, so a comma may appear as the decimal separator.
+            var doc = new XDocument(new XElement("loc", new XElement("lat", Latitude.ToString()), new XElement("lng", Longitude.ToString()), new XElement("timestamp", XmlConvert.ToString(this.Timestamp))));
+
+            return doc;
+        }
+
+        public string GetMessageTypeName()
+        {
+            return MESSAGETYPENAME;
+        }
+
+        public void ExtendMessage(Message message)
+        {
+            // message.Data must be XML with a root element, and the location element is appended
+            // to that root.
+            var doc = XDocument.Parse(message.Data);
+            doc.Root.Add(GetXmlDocument().Root);
+            message.Data = doc.ToString();
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+
+namespace Wellanor.Mobile.UI.Medias
+{
+    public class Speech
+    {
+        public Speech()
+        {
+        }
+    }
+
+    public class SpeechRecognitionEventArgs : EventArgs
+    {
+        public SpeechRecognitionEventArgs()
+        {
+        }
+    }
+}
