@@ -542,7 +542,7 @@ namespace Wellanor.Mobile.Api
                                 }
                             }
 
-                            version = System.Xml.Linq.XDocument.Parse(Encoding.UTF8.GetString(mem.ToArray(), 0, mem.ToArray().Length)).Root.Element("app")?.Element(version)?.Value;
+                            version = System.Xml.Linq.XDocument.Parse(Encoding.UTF8.GetString(mem.ToArray(), 0, mem.ToArray().Length)).Root.Element("app")?.Element("version")?.Value;
 
                             // Only the first matching config.xml is used. Later entries are never
                             // read.

@@ -4,7 +4,7 @@ using Wellanor.Mobile.UI.Action;
 using Wellanor.Mobile.UI.Barcodes;
 using Wellanor.Mobile.UI.Medias;
 
-namespace Wellanor.Mobile.UI
+namespace Wellanor.Mobile.UI.Action
 {
     /// <summary>
     /// Page-facing callbacks that actions use to navigate, show UI and return results to the page.

@@ -16,7 +16,6 @@ using Wellanor.Mobile.UI.Medias;
 using Wellanor.Mobile.UI.Locations;
 using Wellanor.Mobile.UI.Data;
 using Wellanor.Mobile.Model;
-using Wellanor.Mobile.Model.Data;
 using Wellanor.Mobile.Model.Service;
 using Wellanor.Mobile.Model.Exceptions;
 using Wellanor.Mobile.UI.Logging;
@@ -787,7 +786,7 @@ namespace Wellanor.Mobile.UI
 
             // With SyncBeforeWorking, cached schemas are fetched with overwrite enabled before
             // messages are received, all before Login goes on to start services.
-            if (Configuration.LoadingType == LoadingTypes.SyncBeforeWorking)
+            if (Configuration.LoadingType == ConfigLoadingType.SyncBeforeWorking)
             {
                 await ReceiveCachedSchemas(true);
                 await Receive();

@@ -19,5 +19,14 @@ namespace Wellanor.Mobile.Model.Service
 
         [DataMember(IsRequired = false)]
         public Device Device { get; set; }
+
+        [DataMember]
+        public string UserToken { get; set; }
+
+        /// <summary>
+        /// A fresh random nonce per request; the server seals its reply with it.
+        /// </summary>
+        [DataMember]
+        public byte[] RequestNonce { get; set; } = System.Security.Cryptography.RandomNumberGenerator.GetBytes(24);
     }
 }

@@ -4,7 +4,7 @@ using Wellanor.Mobile.Model.Exceptions;
 namespace Wellanor.Mobile.Model.Service
 {
     /// <summary>
-    /// Every response carries ExceptionInfo, which is set when the call failed.
+    /// Every response carries Info, which is set when the call failed, and the server's signature.
     /// </summary>
     [DataContract]
     public class BaseResponse
@@ -13,7 +13,9 @@ namespace Wellanor.Mobile.Model.Service
         {}
 
         [DataMember]
-        public ExceptionInfo ExceptionInfo { get; set; }
-        
+        public ExceptionInfo Info { get; set; }
+
+        [DataMember]
+        public byte[] ResponseSignature { get; set; }
     }
 }

@@ -7,6 +7,7 @@ namespace Wellanor.Mobile.UI.Config
     {
         Server,
         LocalStorage,
-        ForceLocalStorage
+        ForceLocalStorage,
+        SyncBeforeWorking
     }
 }

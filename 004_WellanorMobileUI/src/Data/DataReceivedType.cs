@@ -6,6 +6,7 @@ namespace Wellanor.Mobile.UI.Data
     public enum DataReceivedType
     {
         SchemaMessage,
-        CachedSchema
+        CachedSchema,
+        Manuell
     }
 }

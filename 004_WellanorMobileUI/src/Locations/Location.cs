@@ -1,6 +1,5 @@
 using Wellanor.Mobile.Model;
 using Wellanor.Mobile.UI.Data;
-using Wellanor.Mobile.UI.Sessions;
 
 using System;
 using System.Xml;

@@ -49,9 +49,9 @@ namespace Wellanor.Mobile.UI.Logging.Sqlite
 
         public void Warn(string msg, Exception exc = null)
         {
-            if (SeverityLevel <= SeverityLevel.Warning)
+            if (SeverityLevel <= SeverityLevel.Warn)
             {
-                Log(SeverityLevel.Warning, msg, exc);
+                Log(SeverityLevel.Warn, msg, exc);
             }
         }
 
