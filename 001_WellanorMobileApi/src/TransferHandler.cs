@@ -178,6 +178,7 @@ namespace Wellanor.Mobile.Api
                     Owner = message.Owner,
                     Sender = message.Owner,
                     Receiver = new User[] { message.MessageType.Owner },
+                    SendConfirmation = message.SendConfirmation,
                 });
             }
 
@@ -201,6 +202,7 @@ namespace Wellanor.Mobile.Api
                     Owner = message.Owner,
                     Sender = message.Owner,
                     Receiver = new User[] { message.MessageType.Owner },
+                    SendConfirmation = message.SendConfirmation,
                 });
             }
 
