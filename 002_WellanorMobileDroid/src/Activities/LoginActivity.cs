@@ -49,7 +49,7 @@ namespace Wellanor.Mobile.Droid.Activities
             var policy = new StrictMode.VmPolicy.Builder();
             StrictMode.SetVmPolicy(policy.Build());
 
-            update = UpdateEnum.NO_UPDATE;
+            update = UpdateEnum.NONE;
 
             var button = FindViewById<Button>(Resource.Id.btnLoginCam);
             button.Visibility = ViewStates.Invisible;
@@ -295,12 +295,12 @@ namespace Wellanor.Mobile.Droid.Activities
                     Droid.Utils.DialogHelper.UpdateProgress($"=> {new Uri(update.AppxUrl).Segments.Last()}...");
                     await DownloadUpdate(update);
 
-                    if (LoginActivity.update == UpdateEnum.UPDATE_AVAILABLE)
+                    if (LoginActivity.update == UpdateEnum.UPDATE)
                     {
                         Intent intentMesOut = new Intent(this, typeof(ShowNote));
                         StartActivity(intentMesOut);
                     }
-                    else if (LoginActivity.update == UpdateEnum.ACTIVE_UPDATE_AVAILABLE)
+                    else if (LoginActivity.update == UpdateEnum.DOWNGRADE)
                     {
                         Intent intentMesOut = new Intent(this, typeof(ShowUninstallNote));
                         StartUpdateApp();
@@ -437,7 +437,7 @@ namespace Wellanor.Mobile.Droid.Activities
             try
             {
                 htmlDownloader.DownloadFile(address, apkFilePath);
-                update = UpdateEnum.UPDATE_AVAILABLE;
+                update = UpdateEnum.UPDATE;
             }
             catch (Exception)
             {
@@ -446,7 +446,7 @@ namespace Wellanor.Mobile.Droid.Activities
 
             if (Droid.Utils.Helpers.CheckVersion(installedVersion, res.Id))
             {
-                update = UpdateEnum.ACTIVE_UPDATE_AVAILABLE;
+                update = UpdateEnum.DOWNGRADE;
             }
             return Task.CompletedTask;
         }

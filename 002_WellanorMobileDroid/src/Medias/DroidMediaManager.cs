@@ -7,7 +7,6 @@ using Android.Content;
 using Android.Content.PM;
 using Android.Graphics;
 using Android.Graphics.Drawables;
-using Android.Hardware;
 using Android.Media;
 using Android.Net;
 using Android.OS;

@@ -86,21 +86,21 @@ namespace Wellanor.Mobile.Droid.Utils
             // No active network, or one that is not connected yet, counts as offline.
             if (connectivityManager?.ActiveNetworkInfo == null || !connectivityManager.ActiveNetworkInfo.IsConnected)
             {
-                return InternetConnectionType.Offline;
+                return InternetConnectionType.None;
             }
             else if (connectivityManager.ActiveNetworkInfo.IsConnected && connectivityManager.ActiveNetworkInfo.Type == ConnectivityType.Wifi)
             {
-                return InternetConnectionType.Wifi;
+                return InternetConnectionType.WLAN;
             }
             else if (connectivityManager.ActiveNetworkInfo.IsConnected && connectivityManager.ActiveNetworkInfo.Type == ConnectivityType.Mobile)
             {
-                return IsConnectionFast() ? InternetConnectionType.HighSpeedMobile : InternetConnectionType.LowSpeedMobile;
+                return IsConnectionFast() ? InternetConnectionType.FastWWAN : InternetConnectionType.SlowWWAN;
             }
             else if (connectivityManager.ActiveNetworkInfo.IsConnected && connectivityManager.ActiveNetworkInfo.Type == ConnectivityType.Ethernet)
             {
                 return InternetConnectionType.Ethernet;
             }
-            return InternetConnectionType.Offline;
+            return InternetConnectionType.None;
         }
 
         /// <summary>
@@ -110,7 +110,7 @@ namespace Wellanor.Mobile.Droid.Utils
         {
             get
             {
-                return GetInetConnection() != InternetConnectionType.Offline;
+                return GetInetConnection() != InternetConnectionType.None;
             }
         }
 
@@ -122,7 +122,7 @@ namespace Wellanor.Mobile.Droid.Utils
         {
             get
             {
-                return GetInetConnection() == InternetConnectionType.Offline || GetInetConnection() == InternetConnectionType.LowSpeedMobile;
+                return GetInetConnection() == InternetConnectionType.None || GetInetConnection() == InternetConnectionType.SlowWWAN;
             }
         }
 

@@ -145,7 +145,7 @@ namespace Wellanor.Mobile.Droid.Utils
         /// <summary>
         /// Shows a low-battery warning on the UI thread; any error is ignored.
         /// </summary>
-        public static void ShowAlertDialog(Activity activity)
+        public static void ShowAlertDialog(this Activity activity)
         {
             try
             {
@@ -168,7 +168,7 @@ namespace Wellanor.Mobile.Droid.Utils
         /// Pulls known keys out of the quoted names in the lock's status text. Every quoted string
         /// is checked, so quoted values that equal a key name are matched too.
         /// </summary>
-        public static SecLockData ConvertStringToSecLockData(string input, byte[] data)
+        public static SecLockData ConvertStringToSecLockData(this string input, byte[] data)
         {
             var r = new Regex("([\"])(?:(?=(\\\\?))\\2.)*?\\1");
             SecLockData secLockData = new SecLockData();

@@ -53,7 +53,7 @@ namespace Wellanor.Jedi.Mobile.Droid.NFC
             SecLockEventArgs secLockEventArgs = new SecLockEventArgs(generalLockData, null, orderLockData);
             // The id is parsed to the uint SlId in GetCompressedJsonData; a non-numeric id is sent
             // as 0.
-            string callback = await StartNFCApp(secLockEventArgs, employeeNo, Model.Command.CORRECTION_PICKUP, false, null, _sharedJsonFilePath, id);
+            string callback = await StartNFCApp(secLockEventArgs, employeeNo, Model.Command.CorrectPickup, false, null, _sharedJsonFilePath, id);
             result = callback;
 
             // A result with "Exception:'...'" appended by OnActivityResult is not valid Base64,
@@ -77,7 +77,7 @@ namespace Wellanor.Jedi.Mobile.Droid.NFC
 
             SecLockEventArgs secLockEventArgs = new SecLockEventArgs(generalLockData, null, orderLockData);
             // Same flow as CorrectPickup, with only the command changed.
-            string callback = await StartNFCApp(secLockEventArgs, employeeNo, Model.Command.CORRECTION_SUBMISSION, false, null, _sharedJsonFilePath, id);
+            string callback = await StartNFCApp(secLockEventArgs, employeeNo, Model.Command.CorrectSubmission, false, null, _sharedJsonFilePath, id);
             result = callback;
 
             byte[] byteData = Convert.FromBase64String(result);
@@ -99,7 +99,7 @@ namespace Wellanor.Jedi.Mobile.Droid.NFC
             SecLockEventArgs secLockEventArgs = new SecLockEventArgs(generalLockData, null, null);
             // Identify sends no employee, site or id, so the request falls back to employee "000"
             // and site "00000000".
-            string callback = await StartNFCApp(secLockEventArgs, null, Model.Command.IDENTIFY, false, null, _sharedJsonFilePath, null);
+            string callback = await StartNFCApp(secLockEventArgs, null, Model.Command.Identify, false, null, _sharedJsonFilePath, null);
             result = callback;
 
             byte[] byteData = Convert.FromBase64String(result);
@@ -123,7 +123,7 @@ namespace Wellanor.Jedi.Mobile.Droid.NFC
             SecLockEventArgs secLockEventArgs = new SecLockEventArgs(generalLockData, equipmentLockData, orderLockData);
             // force is copied to ForcePickup in the request. Location lock data stays empty
             // because SecLockEventArgs is built without it.
-            string callback = await StartNFCApp(secLockEventArgs, employeeNo, Model.Command.PICKUP, force, siteCode, _sharedJsonFilePath, null);
+            string callback = await StartNFCApp(secLockEventArgs, employeeNo, Model.Command.Pickup, force, siteCode, _sharedJsonFilePath, null);
             result = callback;
 
             byte[] byteData = Convert.FromBase64String(result);
@@ -143,7 +143,7 @@ namespace Wellanor.Jedi.Mobile.Droid.NFC
 
             SecLockEventArgs secLockEventArgs = new SecLockEventArgs(generalLockData, null, null);
             // siteNo goes into the siteCode slot and ends up as SiteNo in the request.
-            string callback = await StartNFCApp(secLockEventArgs, employeeNo, Model.Command.UNREGISTER, false, siteNo, _sharedJsonFilePath, null);
+            string callback = await StartNFCApp(secLockEventArgs, employeeNo, Model.Command.Unregister, false, siteNo, _sharedJsonFilePath, null);
             result = callback;
 
             byte[] byteData = Convert.FromBase64String(result);
@@ -168,7 +168,7 @@ namespace Wellanor.Jedi.Mobile.Droid.NFC
 
             SecLockEventArgs secLockEventArgs = new SecLockEventArgs(generalLockData, equipmentLockData, null);
             // Only the first equipment lock is registered per call.
-            string callback = await StartNFCApp(secLockEventArgs, employeeNo, Model.Command.REGISTER, false, siteCode, _sharedJsonFilePath, null);
+            string callback = await StartNFCApp(secLockEventArgs, employeeNo, Model.Command.Register, false, siteCode, _sharedJsonFilePath, null);
             result = callback;
 
             byte[] byteData = Convert.FromBase64String(result);
@@ -192,7 +192,7 @@ namespace Wellanor.Jedi.Mobile.Droid.NFC
 
             SecLockEventArgs secLockEventArgs = new SecLockEventArgs(generalLockData, equipmentLockData, orderLockData);
             // Submit sends no site, so SiteNo falls back to "00000000".
-            string callback = await StartNFCApp(secLockEventArgs, employeeNo, Model.Command.SUBMIT, false, null, _sharedJsonFilePath, null);
+            string callback = await StartNFCApp(secLockEventArgs, employeeNo, Model.Command.Submit, false, null, _sharedJsonFilePath, null);
             result = callback;
 
             byte[] byteData = Convert.FromBase64String(result);
@@ -235,30 +235,30 @@ namespace Wellanor.Jedi.Mobile.Droid.NFC
             // commands has its own.
             switch (command)
             {
-                case Model.Command.IDENTIFY:
+                case Model.Command.Identify:
                     intent.PutExtra("CallerAppResourceId", 2131165275);
 
                     break;
-                case Model.Command.CORRECTION_PICKUP:
+                case Model.Command.CorrectPickup:
                     intent.PutExtra("CallerAppResourceId", 2131165467);
 
                     break;
-                case Model.Command.CORRECTION_SUBMISSION:
+                case Model.Command.CorrectSubmission:
                     intent.PutExtra("CallerAppResourceId", 2131165468);
 
                     break;
-                case Model.Command.UNREGISTER:
+                case Model.Command.Unregister:
                     intent.PutExtra("CallerAppResourceId", 2131165507);
 
                     break;
-                case Model.Command.REGISTER:
+                case Model.Command.Register:
                     intent.PutExtra("CallerAppResourceId", 2131165507);
 
                     break;
-                case Model.Command.PICKUP:
+                case Model.Command.Pickup:
                     intent.PutExtra("CallerAppResourceId", 2131165274);
                     break;
-                case Model.Command.SUBMIT:
+                case Model.Command.Submit:
                     intent.PutExtra("CallerAppResourceId", 2131165508);
                     break;
                 default:
@@ -452,22 +452,22 @@ namespace Wellanor.Jedi.Mobile.Droid.NFC
             };
             switch (command)
             {
-                case Model.Command.REGISTER:
+                case Model.Command.Register:
                     largeIntent.EquipmentLockData = BitConverter.ToString(equipment[0]);
                     break;
-                case Model.Command.SUBMIT:
-                case Model.Command.UNREGISTER:
-                case Model.Command.PICKUP:
-                case Model.Command.CORRECTION_UNREGISTER:
-                case Model.Command.CORRECTION_PICKUP:
-                case Model.Command.CORRECTION_SUBMISSION:
+                case Model.Command.Submit:
+                case Model.Command.Unregister:
+                case Model.Command.Pickup:
+                case Model.Command.UnregisterSLId:
+                case Model.Command.CorrectPickup:
+                case Model.Command.CorrectSubmission:
                     largeIntent.EquipmentLockData = JsonConvert.SerializeObject(equipment);
                     largeIntent.LocationLockData = BitConverter.ToString(locationLockData);
                     // Every request builds a fresh Guid, so repeating an operation never reuses a
                     // TransactionId.
                     largeIntent.TransactionId = Guid.NewGuid().ToString();
                     largeIntent.ForcePickup = force;
-                    if (command.Equals(Model.Command.CORRECTION_SUBMISSION) || command.Equals(Model.Command.CORRECTION_PICKUP) || command.Equals(Model.Command.CORRECTION_UNREGISTER))
+                    if (command.Equals(Model.Command.CorrectSubmission) || command.Equals(Model.Command.CorrectPickup) || command.Equals(Model.Command.UnregisterSLId))
                     {
                         // SlId is sent only for correction commands; the others leave it at its
                         // default.
@@ -475,7 +475,7 @@ namespace Wellanor.Jedi.Mobile.Droid.NFC
 
                     }
                     break;
-                case Model.Command.REFRESH_LICENSE:
+                case Model.Command.ForceRefreshLicense:
                     // state must be 0 or higher for REFRESH_LICENSE; the default -1 throws.
                     if (state <= -1)
                     {
@@ -536,26 +536,26 @@ namespace Wellanor.Jedi.Mobile.Droid.NFC
             };
             switch (command)
             {
-                case Model.Command.REGISTER:
+                case Model.Command.Register:
                     largeIntent.EquipmentLockData = BitConverter.ToString(equipment[0]);
                     break;
-                case Model.Command.SUBMIT:
-                case Model.Command.UNREGISTER:
-                case Model.Command.PICKUP:
-                case Model.Command.CORRECTION_UNREGISTER:
-                case Model.Command.CORRECTION_PICKUP:
-                case Model.Command.CORRECTION_SUBMISSION:
+                case Model.Command.Submit:
+                case Model.Command.Unregister:
+                case Model.Command.Pickup:
+                case Model.Command.UnregisterSLId:
+                case Model.Command.CorrectPickup:
+                case Model.Command.CorrectSubmission:
                     largeIntent.EquipmentLockData = JsonConvert.SerializeObject(equipment);
                     largeIntent.LocationLockData = BitConverter.ToString(locationLockData);
                     largeIntent.TransactionId = Guid.NewGuid().ToString();
                     largeIntent.ForcePickup = force;
-                    if (command.Equals(Model.Command.CORRECTION_SUBMISSION) || command.Equals(Model.Command.CORRECTION_PICKUP) || command.Equals(Model.Command.CORRECTION_UNREGISTER))
+                    if (command.Equals(Model.Command.CorrectSubmission) || command.Equals(Model.Command.CorrectPickup) || command.Equals(Model.Command.UnregisterSLId))
                     {
                         largeIntent.SlId = slId;
 
                     }
                     break;
-                case Model.Command.REFRESH_LICENSE:
+                case Model.Command.ForceRefreshLicense:
                     if (state <= -1)
                     {
                         throw new ArgumentOutOfRangeException("No state selected!");
