@@ -325,13 +325,15 @@ namespace Android.Content.Res
     public class AssetManager : Java.Lang.Object
     {
         public static readonly AssetManager Instance = new AssetManager();
-        string Root => Path.Combine(Host.AppDirectory, "Assets");
-        public string[] List(string path)
+
+        static string Folder(string path)
         {
-            string dir = Path.Combine(Root, path);
-            return System.IO.Directory.Exists(dir) ? System.IO.Directory.GetFileSystemEntries(dir).Select(Path.GetFileName).ToArray() : new string[0];
+            string dir = Path.Combine(Host.AppDirectory, "Assets", path);
+            return System.IO.Directory.Exists(dir) || !Host.AssetFolders.TryGetValue(path, out var mapped) ? dir : mapped;
         }
-        public Stream Open(string name) => File.OpenRead(Path.Combine(Root, name));
+
+        public string[] List(string path) => System.IO.Directory.Exists(Folder(path)) ? System.IO.Directory.GetFiles(Folder(path)).Select(Path.GetFileName).ToArray() : new string[0];
+        public Stream Open(string name) => File.OpenRead(Path.Combine(Folder(Path.GetDirectoryName(name)), Path.GetFileName(name)));
     }
 }
 
@@ -539,7 +541,12 @@ namespace Android.App
         internal Android.Widget.IListAdapter Items;
         internal EventHandler<DialogClickEventArgs> ItemHandler;
 
-        public void SetMessage(string message) { Message = message; if (Showing) Host.Print("dialog", Describe()); }
+        public void SetMessage(string message)
+        {
+            bool changed = message != Message;
+            Message = message;
+            if (Showing && changed) Host.Print("dialog", Describe());
+        }
         public void SetIcon(int iconId) { }
         public void SetButton(string text, EventHandler<DialogClickEventArgs> handler) => Buttons[ButtonPositive] = (text, handler);
         public void SetButton2(string text, EventHandler<DialogClickEventArgs> handler) => Buttons[ButtonNegative] = (text, handler);

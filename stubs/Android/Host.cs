@@ -45,6 +45,7 @@ namespace Android
         public static List<InstalledApp> Apps = new List<InstalledApp>();
         public static HashSet<string> DeniedPermissions = new HashSet<string>();
         public static string AppDirectory = AppContext.BaseDirectory;
+        public static Dictionary<string, string> AssetFolders = new Dictionary<string, string> { ["tessdata"] = "/usr/share/tesseract-ocr/5/tessdata" };
         public static string DataDirectory = Path.Combine(Path.GetTempPath(), "android-host");
 
         public static readonly List<string> Log = new List<string>();
@@ -164,6 +165,14 @@ namespace Android
             string dir = Path.Combine(DataDirectory, sub);
             System.IO.Directory.CreateDirectory(dir);
             return dir;
+        }
+
+        public static string PersonalFolder()
+        {
+            string home = Directory(Path.Combine("data", PackageName));
+            System.Environment.SetEnvironmentVariable("HOME", home);
+            System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(home, ".config"));
+            return Directory(Path.Combine("data", PackageName, "Documents"));
         }
 
         public static void StartActivity(Context from, Intent intent, int requestCode = -1)

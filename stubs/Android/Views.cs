@@ -88,6 +88,7 @@ namespace Android.Views
             {
                 tv.Text = Attr("text");
                 tv.Hint = Attr("hint");
+                tv.Password = Attr("inputType")?.Contains("Password") == true;
             }
             foreach (var child in element.Elements()) view.Children.Add(Build(child));
             return view;
@@ -134,9 +135,10 @@ namespace Android.Widget
         public TextView(Context context) : base(context) { }
         public string Text { get; set; }
         public string Hint { get; set; }
+        public bool Password { get; set; }
         public Android.Graphics.Color TextColor { get; private set; }
         public void SetTextColor(Android.Graphics.Color color) { TextColor = color; }
-        protected override string Show() => Text;
+        protected override string Show() => Password ? new string('*', Text?.Length ?? 0) : Text;
     }
 
     public class EditText : TextView

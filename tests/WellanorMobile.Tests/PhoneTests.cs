@@ -1,0 +1,53 @@
+using System;
+using System.IO;
+using Android;
+using AndroidHost;
+using Wellanor.Mobile.UI.Config;
+using Wellanor.Mobile.UI.Storage.Sqlite;
+using Xunit;
+
+namespace WellanorMobile.Tests
+{
+    /// <summary>
+    /// The app started once per test run through the launcher, over a phone whose storage holds a
+    /// last login as an earlier session leaves it.
+    /// </summary>
+    public class PhoneFixture
+    {
+        public string StartScreen { get; }
+
+        public PhoneFixture()
+        {
+            Host.DataDirectory = Path.Combine(Path.GetTempPath(), "wellanor-phone-" + Guid.NewGuid().ToString("N"));
+            new SqliteStorageProvider(Host.PersonalFolder()).WriteLoginData(
+                new LoginData { Server = "http://127.0.0.1:5999", Username = "fahrer1", Identification = "4711", Password = "$V1$x", IdentificationPassword = "$V1$y" });
+            StartScreen = Launcher.Start("--data", Host.DataDirectory);
+        }
+    }
+
+    [CollectionDefinition("phone")]
+    public class PhoneCollection : ICollectionFixture<PhoneFixture> { }
+
+    [Collection("phone")]
+    public class PhoneTests
+    {
+        readonly PhoneFixture phone;
+        public PhoneTests(PhoneFixture phone) { this.phone = phone; }
+
+        [Fact]
+        public void LoginScreenShowsLastLoginAndRefusesAnEmptyPassword()
+        {
+            Assert.Contains("[screen] LoginActivity", phone.StartScreen);
+            Assert.Contains("txvVersion: Version 1.0.0", phone.StartScreen);
+            Assert.Contains("txvLoginServer: http://127.0.0.1:5999", phone.StartScreen);
+            Assert.Contains("txvLoginName: fahrer1", phone.StartScreen);
+            Assert.Contains("txvLoginID: 4711", phone.StartScreen);
+
+            Launcher.Command("type txvLoginName fahrer2");
+            string screen = Launcher.Command("click btnLogin");
+            Assert.Contains("txvLoginName: fahrer2", screen);
+            Assert.Contains("[dialog] Leider ist ein Fehler aufgetreten.: Bitte Benutzer und Passwort eingeben. [OK]", screen);
+            Assert.DoesNotContain("[dialog]", Launcher.Command("press OK"));
+        }
+    }
+}
