@@ -134,6 +134,17 @@ namespace Android
                 Thread.Sleep(20);
         }
 
+        public static bool WaitFor(Func<bool> condition, int timeoutMs = 15000)
+        {
+            var end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
+            while (!condition())
+            {
+                if (DateTime.UtcNow > end) return false;
+                Thread.Sleep(50);
+            }
+            return true;
+        }
+
         static Type resource;
         public static Type Resource
         {
