@@ -88,6 +88,9 @@ namespace AndroidHost
                 case "press":
                     Host.Run(() => ((AlertDialog)Host.TopDialog ?? throw new InvalidOperationException("no dialog")).Press(rest));
                     break;
+                case "notify":
+                    ((Wellanor.Mobile.Droid.Activities.BrowserActivity)Host.Top).View.CallInterface("Xamarin", "Notify", rest);
+                    break;
                 case "back":
                     Host.Back();
                     break;
@@ -99,7 +102,7 @@ namespace AndroidHost
                 case "quit":
                     return null;
                 default:
-                    throw new ArgumentException("commands: type ID TEXT | click ID | press BUTTON | back | wait SECONDS | screen | quit");
+                    throw new ArgumentException("commands: type ID TEXT | click ID | press BUTTON | notify COMMAND | back | wait SECONDS | screen | quit");
             }
             Host.Settle();
             return Host.Screen();

@@ -15,6 +15,7 @@ namespace WellanorMobile.Tests
     public class PhoneFixture
     {
         public string StartScreen { get; }
+        public ServerFixture Server { get; } = new ServerFixture();
 
         public PhoneFixture()
         {
@@ -22,6 +23,34 @@ namespace WellanorMobile.Tests
             new SqliteStorageProvider(Host.PersonalFolder()).WriteLoginData(
                 new LoginData { Server = "http://127.0.0.1:5999", Username = "fahrer1", Identification = "4711", Password = "$V1$x", IdentificationPassword = "$V1$y" });
             StartScreen = Launcher.Start("--data", Host.DataDirectory);
+        }
+
+        /// <summary>
+        /// Types the login into the login screen and clicks Login; returns the screen once the
+        /// browser shows its start page.
+        /// </summary>
+        public string Login(LoginData login)
+        {
+            Launcher.Command("type txvLoginServer " + login.Server);
+            Launcher.Command("type txvLoginName " + login.Username);
+            Launcher.Command("type txvLoginNameHash " + login.Password);
+            Launcher.Command("type txvLoginID " + login.Identification);
+            Launcher.Command("type txvLoginIDPass " + login.IdentificationPassword);
+            Launcher.Command("click btnLogin");
+            Host.WaitFor(() => Host.Top is Wellanor.Mobile.Droid.Activities.BrowserActivity browser && browser.View?.Url != null);
+            Host.Settle();
+            return Host.Screen();
+        }
+
+        /// <summary>
+        /// Logs out through the page's script bridge, back to the login screen.
+        /// </summary>
+        public string Logout()
+        {
+            Launcher.Command("notify #action|cleanup#func|logout");
+            Host.WaitFor(() => Host.Top is Wellanor.Mobile.Droid.Activities.LoginActivity);
+            Host.Settle();
+            return Host.Screen();
         }
     }
 
@@ -44,10 +73,20 @@ namespace WellanorMobile.Tests
             Assert.Contains("txvLoginID: 4711", phone.StartScreen);
 
             Launcher.Command("type txvLoginName fahrer2");
+            Launcher.Command("type txvLoginNameHash");
             string screen = Launcher.Command("click btnLogin");
             Assert.Contains("txvLoginName: fahrer2", screen);
             Assert.Contains("[dialog] Leider ist ein Fehler aufgetreten.: Bitte Benutzer und Passwort eingeben. [OK]", screen);
             Assert.DoesNotContain("[dialog]", Launcher.Command("press OK"));
+        }
+
+        [Fact]
+        public void LoginOpensTheStartPage()
+        {
+            string screen = phone.Login(phone.Server.AddDriver());
+            Assert.Contains("[screen] BrowserActivity", screen);
+            Assert.Contains("http://mobility/start.html", screen);
+            Assert.Contains("[screen] LoginActivity", phone.Logout());
         }
     }
 }
