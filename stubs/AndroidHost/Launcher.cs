@@ -91,6 +91,12 @@ namespace AndroidHost
                 case "notify":
                     ((Wellanor.Mobile.Droid.Activities.BrowserActivity)Host.Top).View.CallInterface("Xamarin", "Notify", rest);
                     break;
+                case "network":
+                    Host.Network = rest;
+                    break;
+                case "gps":
+                    Android.Locations.LocationManager.Fix(double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture), double.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture), 0);
+                    break;
                 case "back":
                     Host.Back();
                     break;
@@ -102,7 +108,7 @@ namespace AndroidHost
                 case "quit":
                     return null;
                 default:
-                    throw new ArgumentException("commands: type ID TEXT | click ID | press BUTTON | notify COMMAND | back | wait SECONDS | screen | quit");
+                    throw new ArgumentException("commands: type ID TEXT | click ID | press BUTTON | notify COMMAND | network wifi|mobile|none | gps LAT LON | back | wait SECONDS | screen | quit");
             }
             Host.Settle();
             return Host.Screen();
