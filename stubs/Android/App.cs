@@ -172,7 +172,8 @@ namespace Android.Content
         public Android.Net.Uri Insert(Android.Net.Uri uri, ContentValues values)
         {
             values.Values.TryGetValue(Android.Provider.MediaStore.MediaColumns.DisplayName, out var name);
-            string file = Path.Combine(Host.Directory(Path.Combine("sdcard", "Pictures")), (name ?? Guid.NewGuid().ToString()).Replace('/', '-').Replace(':', '-'));
+            values.Values.TryGetValue(Android.Provider.MediaStore.MediaColumns.RelativePath, out var folder);
+            string file = Path.Combine(Host.Directory(Path.Combine("sdcard", folder ?? "Pictures")), (name ?? Guid.NewGuid().ToString()).Replace('/', '-').Replace(':', '-'));
             return Android.Net.Uri.FromFile(new Java.IO.File(file));
         }
 

@@ -91,6 +91,9 @@ namespace AndroidHost
                 case "notify":
                     ((Wellanor.Mobile.Droid.Activities.BrowserActivity)Host.Top).View.CallInterface("Xamarin", "Notify", rest);
                     break;
+                case "answer":
+                    Answer(rest.Split(' ', StringSplitOptions.RemoveEmptyEntries));
+                    break;
                 case "network":
                     Host.Network = rest;
                     break;
@@ -108,10 +111,36 @@ namespace AndroidHost
                 case "quit":
                     return null;
                 default:
-                    throw new ArgumentException("commands: type ID TEXT | click ID | press BUTTON | notify COMMAND | network wifi|mobile|none | gps LAT LON | back | wait SECONDS | screen | quit");
+                    throw new ArgumentException("commands: type ID TEXT | click ID | press BUTTON | notify COMMAND | answer ok|cancel [KEY=VALUE ...] | network wifi|mobile|none | gps LAT LON | back | wait SECONDS | screen | quit");
             }
             Host.Settle();
             return Host.Screen();
+        }
+
+        /// <summary>
+        /// Answers the outside app waiting for a result: extras as strings (a word without "=" goes
+        /// on with the value before it); image=FILE is the photo, written to the intent's output
+        /// Uri, or without one handed back as the "data" extra.
+        /// </summary>
+        static void Answer(string[] words)
+        {
+            var pending = Host.Pending ?? throw new InvalidOperationException("no outside app is waiting for an answer");
+            var result = words.FirstOrDefault() == "ok" ? Result.Ok : words.FirstOrDefault() == "cancel" ? Result.Canceled : throw new ArgumentException("answer ok|cancel [KEY=VALUE ...]");
+            var extras = new System.Collections.Generic.List<string[]>();
+            foreach (var word in words.Skip(1))
+            {
+                int eq = word.IndexOf('=');
+                if (eq > 0) extras.Add(new[] { word.Substring(0, eq), word.Substring(eq + 1) });
+                else if (extras.Count > 0) extras[^1][1] += " " + word;
+            }
+            var data = result == Result.Ok || extras.Count > 0 ? new Android.Content.Intent() : null;
+            foreach (var extra in extras)
+            {
+                if (extra[0] != "image") data.PutExtra(extra[0], extra[1]);
+                else if (pending.Intent.Extras?.Get(Android.Provider.MediaStore.ExtraOutput) is Android.Net.Uri output) File.Copy(extra[1], output.Path, true);
+                else data.PutExtra("data", File.ReadAllBytes(extra[1]));
+            }
+            Host.Deliver(result, data);
         }
 
         static T View<T>(string id) where T : Android.Views.View

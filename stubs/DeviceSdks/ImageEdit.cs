@@ -13,7 +13,7 @@ namespace Plugin.ImageEdit
     {
         public EditableImage CreateImage(byte[] data)
         {
-            return new EditableImage(SKBitmap.Decode(data) ?? throw new ArgumentException("not an image"));
+            return new EditableImage(Android.Graphics.BitmapFactory.DecodeByteArray(data, 0, data.Length)?.Skia ?? throw new ArgumentException("not an image"));
         }
     }
 

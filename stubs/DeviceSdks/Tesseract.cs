@@ -59,7 +59,7 @@ namespace Tesseract.Droid
             recognized = false;
             if (!initialized)
                 return Task.FromResult(false);
-            using (var decoded = SKBitmap.Decode(image))
+            using (var decoded = Android.Graphics.BitmapFactory.DecodeByteArray(image, 0, image.Length)?.Skia)
             {
                 if (decoded == null)
                     return Task.FromResult(false);

@@ -555,7 +555,7 @@ namespace Wellanor.Mobile.Droid.Medias
                                          -.6f, 5.81f, -.6f,  
                                          -.6f, -.6f, -.6f };
 
-            Helpers.DoSharpen(resizedBitmap, matrixSharpenVal);
+            resizedBitmap = Helpers.DoSharpen(resizedBitmap, matrixSharpenVal);
 
             return resizedBitmap;
         }

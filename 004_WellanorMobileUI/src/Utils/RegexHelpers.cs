@@ -21,9 +21,9 @@ namespace Wellanor.Mobile.UI.Utils
         {
             String fullData = blob;
 
-            // Only the png, jpg and tiff base64 prefixes are removed; any other data URI prefix
+            // Only the png, jpg, jpeg and tiff base64 prefixes are removed; any other data URI prefix
             // stays in the text.
-            Regex regImgBase64 = new Regex(@"data:image/(png|jpg|tiff);base64,", RegexOptions.Compiled);
+            Regex regImgBase64 = new Regex(@"data:image/(png|jpe?g|tiff);base64,", RegexOptions.Compiled);
             fullData = regImgBase64.Replace(fullData, "");
             return fullData;
 
