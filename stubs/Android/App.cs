@@ -110,7 +110,7 @@ namespace Android.Content
         public Intent PutStringArrayListExtra(string name, IList<string> value) { Bag.Put(name, value); return this; }
         public int GetIntExtra(string name, int defaultValue) => Extras?.Get(name) is int i ? i : defaultValue;
         public string GetStringExtra(string name) => Extras?.Get(name)?.ToString();
-        public IList<string> GetStringArrayListExtra(string name) => Extras?.Get(name) as IList<string>;
+        public IList<string> GetStringArrayListExtra(string name) => Extras?.Get(name) is string one ? new List<string> { one } : Extras?.Get(name) as IList<string>;
         public Intent SetData(Android.Net.Uri uri) { Data = uri; return this; }
         public Intent SetType(string type) { Type = type; return this; }
         public Intent SetDataAndType(Android.Net.Uri uri, string type) { Data = uri; Type = type; return this; }
@@ -744,7 +744,12 @@ namespace Android.OS
     {
         public const string DirectoryDownloads = "Download", DirectoryPictures = "Pictures", DirectoryDocuments = "Documents";
         public static Java.IO.File ExternalStorageDirectory => new Java.IO.File(Host.Directory("sdcard"));
-        public static Java.IO.File GetExternalStoragePublicDirectory(string type) => new Java.IO.File(ExternalStorageDirectory, type);
+        public static Java.IO.File GetExternalStoragePublicDirectory(string type)
+        {
+            foreach (var folder in new[] { DirectoryDownloads, DirectoryPictures, DirectoryDocuments })
+                Host.Directory(System.IO.Path.Combine("sdcard", folder));
+            return new Java.IO.File(ExternalStorageDirectory, type);
+        }
     }
 
     public enum StartCommandResult { NotSticky = 2, Sticky = 1, RedeliverIntent = 3 }

@@ -54,6 +54,7 @@ namespace Android
         public static readonly List<Dialog> Dialogs = new List<Dialog>();
         public static readonly Dictionary<Type, Service> Services = new Dictionary<Type, Service>();
         public static PendingOutside Pending;
+        static readonly Stack<PendingOutside> waiting = new Stack<PendingOutside>();
         public static Activity Top { get { lock (Activities) return Activities.LastOrDefault(); } }
         public static Dialog TopDialog { get { lock (Dialogs) return Dialogs.LastOrDefault(); } }
 
@@ -202,7 +203,7 @@ namespace Android
             Print("intent", intent.Describe());
             if (requestCode >= 0 && from is Activity requester)
             {
-                Pending = new PendingOutside { Requester = requester, RequestCode = requestCode, Intent = intent };
+                lock (waiting) { if (Pending != null) waiting.Push(Pending); Pending = new PendingOutside { Requester = requester, RequestCode = requestCode, Intent = intent }; }
                 Post(() => requester.Pause());
             }
         }
@@ -234,13 +235,13 @@ namespace Android
 
         public static void Deliver(Result result, Intent data)
         {
-            var pending = Pending;
+            PendingOutside pending;
+            lock (waiting) { pending = Pending; Pending = waiting.Count > 0 ? waiting.Pop() : null; }
             if (pending == null) throw new InvalidOperationException("no outside app is waiting for an answer");
-            Pending = null;
             Run(() =>
             {
                 pending.Requester.ActivityResult(pending.RequestCode, result, data);
-                if (Top == pending.Requester) pending.Requester.Resume();
+                if (Top == pending.Requester && Pending == null) pending.Requester.Resume();
             });
         }
 

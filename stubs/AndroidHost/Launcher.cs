@@ -91,6 +91,9 @@ namespace AndroidHost
                 case "notify":
                     ((Wellanor.Mobile.Droid.Activities.BrowserActivity)Host.Top).View.CallInterface("Xamarin", "Notify", rest);
                     break;
+                case "camera":
+                    if (!ZXing.Mobile.MobileBarcodeScanner.ShowImage(Path.GetFullPath(rest))) throw new InvalidOperationException("the camera scanner is not open or reads no code in " + rest);
+                    break;
                 case "answer":
                     Answer(rest.Split(' ', StringSplitOptions.RemoveEmptyEntries));
                     break;
@@ -99,6 +102,9 @@ namespace AndroidHost
                     break;
                 case "gps":
                     Android.Locations.LocationManager.Fix(double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture), double.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture), 0);
+                    break;
+                case "scan":
+                    if (Honeywell.AIDC.CrossPlatform.BarcodeReader.Scan(parts[1], parts.Length > 2 ? parts[2] : "") == 0) throw new InvalidOperationException("no hardware scanner (--manufacturer Honeywell)");
                     break;
                 case "back":
                     Host.Back();
@@ -111,7 +117,7 @@ namespace AndroidHost
                 case "quit":
                     return null;
                 default:
-                    throw new ArgumentException("commands: type ID TEXT | click ID | press BUTTON | notify COMMAND | answer ok|cancel [KEY=VALUE ...] | network wifi|mobile|none | gps LAT LON | back | wait SECONDS | screen | quit");
+                    throw new ArgumentException("commands: type ID TEXT | click ID | press BUTTON | notify COMMAND | scan FORMAT TEXT | camera FILE | answer ok|cancel [KEY=VALUE ...] | network wifi|mobile|none | gps LAT LON | back | wait SECONDS | screen | quit");
             }
             Host.Settle();
             return Host.Screen();

@@ -57,14 +57,20 @@ namespace ZXing.Mobile
                 return pending != null && pending.TrySetResult(null);
         }
 
+        /// <summary>The camera sees the image with a white margin around it, as a code on paper or a screen is seen.</summary>
         private static Result Decode(string path)
         {
-            using (var decoded = SKBitmap.Decode(path))
+            byte[] data = System.IO.File.ReadAllBytes(path);
+            using (var decoded = Android.Graphics.BitmapFactory.DecodeByteArray(data, 0, data.Length))
             {
                 if (decoded == null)
                     return null;
-                using (var rgba = decoded.Copy(SKColorType.Rgba8888))
+                int margin = Math.Max(decoded.Width, decoded.Height) / 10;
+                using (var rgba = new SKBitmap(decoded.Width + 2 * margin, decoded.Height + 2 * margin, SKColorType.Rgba8888, SKAlphaType.Premul))
+                using (var canvas = new SKCanvas(rgba))
                 {
+                    canvas.Clear(SKColors.White);
+                    canvas.DrawBitmap(decoded.Skia, margin, margin);
                     var reader = new BarcodeReaderGeneric { AutoRotate = true };
                     reader.Options.TryHarder = true;
                     return reader.Decode(rgba.Bytes, rgba.Width, rgba.Height, RGBLuminanceSource.BitmapFormat.RGBA32);

@@ -38,6 +38,10 @@ namespace WellanorMobile.Tests
             lock (Host.Log) return Host.Log.Count;
         }
 
+        static void Printed(int mark, string text) => Assert.True(Host.WaitFor(() => Since(mark).Contains(text)), "not printed: " + text);
+
+        static void Shows(string text) => Assert.True(Host.WaitFor(() => Host.Screen().Contains(text)), "not shown: " + text);
+
         static void CloseDialogs()
         {
             while (Host.TopDialog != null) Launcher.Command("back");
@@ -52,9 +56,10 @@ namespace WellanorMobile.Tests
         }
 
         /// <summary>
-        /// A driver whose configuration runs every background task each second.
+        /// A driver whose configuration runs every background task each second, without the lines
+        /// that hold dropLine.
         /// </summary>
-        LoginData FastDriver()
+        LoginData FastDriver(string dropLine = null)
         {
             var login = phone.Server.AddDriver();
             using (var zip = new MemoryStream())
@@ -67,7 +72,7 @@ namespace WellanorMobile.Tests
                     using (var reader = new StreamReader(entry.Open())) xml = reader.ReadToEnd();
                     entry.Delete();
                     using (var writer = new StreamWriter(archive.CreateEntry("config.xml").Open()))
-                        writer.Write(Regex.Replace(xml, "<interval>\\d+</interval>", "<interval>1</interval>"));
+                        writer.Write(string.Join("\n", Regex.Replace(xml, "<interval>\\d+</interval>", "<interval>1</interval>").Split('\n').Where(l => dropLine == null || !l.Contains(dropLine))));
                 }
                 phone.Server.Admin.InsertOrUpdateUserConfig(phone.Server.Token, login.Username, zip.ToArray());
             }
@@ -88,6 +93,7 @@ namespace WellanorMobile.Tests
             SendDriver(user, "order", $"<order><text>Tour 12</text><status>{status}</status></order>");
             int mark = Mark();
             Notify("#action|data#func|receive");
+            Host.WaitFor(() => Since(mark).Contains("[sound] beep"));
             CloseDialogs();
             return Since(mark);
         }
@@ -105,30 +111,32 @@ namespace WellanorMobile.Tests
 
                 Host.Network = "none";
                 int mark = Mark();
-                Assert.Contains("info_noofmessages: 1", Notify("#action|data#func|submit#formorder~%2Forder%2Fstatus|erledigt#redirecturl|alert('gespeichert')"));
-                Assert.Contains("[js] alert('gespeichert')", Since(mark));
+                Notify("#action|data#func|submit#formorder~%2Forder%2Fstatus|erledigt#redirecturl|alert('gespeichert')");
+                Shows("info_noofmessages: 1");
+                Printed(mark, "[js] alert('gespeichert')");
                 Assert.Contains("&quot;status&quot;:&quot;erledigt&quot;", Page("#action|goto#func|startpage", "/start.html"));
-                Assert.Contains("info_noofmessages: 1", Notify("#action|data#func|sendandreceive"));
+                Notify("#action|data#func|sendandreceive");
+                Shows("info_noofmessages: 1");
 
                 Host.Network = "wifi";
                 int logs = phone.Server.Server.Logs.Count(l => l.StartsWith(user + " (Device)"));
-                Assert.Contains("info_noofmessages: 0", Notify("#action|data#func|sendandreceive"));
+                Notify("#action|data#func|sendandreceive");
+                Shows("info_noofmessages: 0");
                 var change = Assert.Single(phone.Server.Transfer(phone.Server.Office).ReceiveChanges().ChangeMessages, c => c.Owner.Name == user);
                 Assert.Contains("<value>erledigt</value>", change.Data);
-                Assert.Equal(logs + 1, phone.Server.Server.Logs.Count(l => l.StartsWith(user + " (Device)")));
+                Assert.True(Host.WaitFor(() => phone.Server.Server.Logs.Count(l => l.StartsWith(user + " (Device)")) == logs + 1));
 
                 mark = Mark();
                 foreach (var command in new[] { "deviceId#scope|info", "deviceId#scope|tourlist", "memoryUsage", "resolution", "manualBc#barcode|4711",
                     "disableBackBtn#disabled|yes", "savelogdata#type|Device#logfile|x", "checkifnfc", "phoneId", "trafficstats" })
                     Browser.View.CallInterface("Xamarin", "Notify", "#action|data#func|" + command);
+                Printed(mark, "[js] document.getElementById('deviceId').textContent = 'Geräte-ID: 0123456789abcdef';");
+                Printed(mark, "[js] var changes=tourdata.createToursChange('deviceid', 0123456789abcdef);mob.data.submit(changes);");
+                Printed(mark, "[js] document.getElementById('resolution').innerHTML = 'Höhe: 1280 Breite: 720';");
+                Printed(mark, "[sound] beep\n[js] BarcodeReceived('4711');");
                 Host.Settle();
-                string printed = Since(mark);
-                Assert.Contains("[js] document.getElementById('deviceId').textContent = 'Geräte-ID: 0123456789abcdef';", printed);
-                Assert.Contains("[js] var changes=tourdata.createToursChange('deviceid', 0123456789abcdef);mob.data.submit(changes);", printed);
-                Assert.Matches(@"\[js\] document.getElementById\('memoryUsage'\).innerHTML = 'RAM-Auslastung \d+ von \d+';", printed);
-                Assert.Contains("[js] document.getElementById('resolution').innerHTML = 'Höhe: 1280 Breite: 720';", printed);
-                Assert.Contains("[sound] beep\n[js] BarcodeReceived('4711');", printed);
-                Assert.DoesNotContain("[dialog]", printed);
+                Assert.Matches(@"\[js\] document.getElementById\('memoryUsage'\).innerHTML = 'RAM-Auslastung \d+ von \d+';", Since(mark));
+                Assert.DoesNotContain("[dialog]", Since(mark));
             }
             finally
             {
@@ -155,10 +163,12 @@ namespace WellanorMobile.Tests
                 Assert.Contains("[js] eval(alert('ja'))", Since(mark));
 
                 Host.Network = "none";
-                Assert.Contains("info_noofmessages: 1", Notify("#action|data#func|submit#formorder~%2Forder%2Fstatus|x"));
+                Notify("#action|data#func|submit#formorder~%2Forder%2Fstatus|x");
+                Shows("info_noofmessages: 1");
                 Notify("#action|cleanup#func|emptyqueue");
                 Host.Network = "wifi";
-                Assert.Contains("info_noofmessages: 0", Notify("#action|data#func|sendandreceive"));
+                Notify("#action|data#func|sendandreceive");
+                Shows("info_noofmessages: 0");
                 Assert.DoesNotContain(phone.Server.Transfer(phone.Server.Office).ReceiveChanges().ChangeMessages, c => c.Owner.Name == Launcher.App.Mobility.User.Name);
 
                 Assert.Contains("<title>Protokoll</title>", Page("#action|goto#redirecturl|log.html", "log.html"));
@@ -202,7 +212,8 @@ namespace WellanorMobile.Tests
                 Assert.Contains($"&quot;user&quot;:&quot;{login.Username}&quot;,&quot;id&quot;:&quot;truck&quot;", Page("#action|goto#redirecturl|info.html", "info.html"));
 
                 Host.Network = "none";
-                Assert.Contains("info_noofmessages: 1", Notify("#action|log#func|savelogdata#type|Device#logfile|<data><log>Tour beendet</log></data>"));
+                Notify("#action|log#func|savelogdata#type|Device#logfile|<data><log>Tour beendet</log></data>");
+                Shows("info_noofmessages: 1");
                 Assert.Contains("Tour beendet", Page("#action|goto#redirecturl|log.html", "log.html"));
 
                 Assert.Contains("[dialog] Leider ist ein Fehler aufgetreten.: Absichtlich [OK]", Notify("#action|log#func|throwerror#msg|Absichtlich"));
@@ -256,6 +267,25 @@ namespace WellanorMobile.Tests
                 Host.GpsFix = null;
                 CloseDialogs();
                 if (Host.Top is BrowserActivity) phone.Logout();
+            }
+        }
+
+        [Fact]
+        public void AFailingBackgroundTaskIsLoggedAndTheAppGoesOn()
+        {
+            var login = FastDriver("<messagetype>wellanor.location.v1.0</messagetype>");
+            Launcher.Command("gps 48.137 11.575");
+            phone.Login(login);
+            try
+            {
+                Assert.True(Host.WaitFor(() => phone.Server.Server.Logs.Any(l => l.StartsWith(login.Username + " (Device)")
+                    && l.Contains("IntentService: Error running task Wellanor.Mobile.UI.Tasks.LocationTask: The given key 'wellanor.location.v1.0' was not present"))));
+            }
+            finally
+            {
+                Host.GpsFix = null;
+                CloseDialogs();
+                phone.Logout();
             }
         }
     }

@@ -320,8 +320,8 @@ namespace Wellanor.Mobile.Droid.Action
 
         public Task OnLogoutAction()
         {
-            App.Current.CurrentActivity.Finish();
             LoginActivity.SetSessionState(false);
+            App.Current.CurrentActivity.Finish();
             return Task.CompletedTask;
         }
 

@@ -104,7 +104,7 @@ namespace Wellanor.Mobile.Droid.Barcodes
             // Try to detect Honeywell
             if (await TryHoneywell() is string str)
             {
-                container.RegisterInstance<IBarcodeManager>(new HoneywellBarcodeManager(deviceId));
+                container.RegisterInstance<IBarcodeManager>(new HoneywellBarcodeManager(str));
             }
             else
             {

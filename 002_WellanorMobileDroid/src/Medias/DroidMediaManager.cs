@@ -30,7 +30,7 @@ namespace Wellanor.Mobile.Droid.Medias
     public class DroidMediaManager : IMediaManager
     {
         bool isRecording = false;
-        EditText mFilterText;
+        EditText mFilterText = new EditText(Application.Context);
 
         public const string PICTURE_DIRECTORY = "wellanor Movatix";
         public const string TEMP_FILENAME = "picture.jpg";

@@ -101,10 +101,10 @@ namespace Wellanor.Mobile.Droid.Tasks
             return intent.GetIntExtra("interval", DEFAULT_TASK_INTERVAL);
         }
 
-        private async void Process(Intent intent, IBackgroundWorkerTask task)
+        private System.Threading.Tasks.Task Process(Intent intent, IBackgroundWorkerTask task)
         {
             int interval = intent.GetIntExtra("interval", DEFAULT_TASK_INTERVAL);
-            await task.Process(); 
+            return task.Process();
         }
     }
 }
