@@ -211,6 +211,18 @@ namespace Android
         static void Launch(Type type, Intent intent)
         {
             var below = Top;
+            var mode = type.GetCustomAttribute<ActivityAttribute>()?.LaunchMode;
+            Activity running;
+            lock (Activities) running = mode >= Android.Content.PM.LaunchMode.SingleTask ? Activities.LastOrDefault(a => a.GetType() == type) : null;
+            if (running != null)
+            {
+                below.Pause();
+                lock (Activities) { Activities.Remove(running); Activities.Add(running); }
+                running.Intent = intent;
+                Print("activity", type.Name);
+                running.Resume();
+                return;
+            }
             var activity = (Activity)Activator.CreateInstance(type);
             activity.Intent = intent;
             below?.Pause();
@@ -243,6 +255,16 @@ namespace Android
                 pending.Requester.ActivityResult(pending.RequestCode, result, data);
                 if (Top == pending.Requester && Pending == null) pending.Requester.Resume();
             });
+        }
+
+        /// <summary>Sends a broadcast to the app's receivers whose intent filter names its action.</summary>
+        public static int Broadcast(Intent intent)
+        {
+            var receivers = Application.Context.GetType().Assembly.GetTypes().Where(t => typeof(BroadcastReceiver).IsAssignableFrom(t) && !t.IsAbstract
+                && t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.Actions.Contains(intent.Action))).ToList();
+            foreach (var type in receivers)
+                Post(() => ((BroadcastReceiver)Activator.CreateInstance(type)).OnReceive(Application.Context, intent));
+            return receivers.Count;
         }
 
         public static void StartService(Intent intent)

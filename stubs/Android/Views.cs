@@ -138,7 +138,7 @@ namespace Android.Widget
         public bool Password { get; set; }
         public Android.Graphics.Color TextColor { get; private set; }
         public void SetTextColor(Android.Graphics.Color color) { TextColor = color; }
-        protected override string Show() => Password ? new string('*', Text?.Length ?? 0) : Text;
+        protected override string Show() => Password ? new string('*', Text?.Length ?? 0) : TextColor.Argb == 0 ? Text : $"{Text} ({TextColor})";
     }
 
     public class EditText : TextView

@@ -67,6 +67,7 @@ namespace AndroidHost
             {
                 App = new Wellanor.Mobile.Droid.App(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
                 App.OnCreate();
+                if (App.IsRestartedAfterCrash) Host.Print("crash", "restarted after a crash");
             });
             Host.MainLauncher(typeof(Wellanor.Mobile.Droid.App).Assembly);
             return Host.Screen();
@@ -106,6 +107,9 @@ namespace AndroidHost
                 case "scan":
                     if (Honeywell.AIDC.CrossPlatform.BarcodeReader.Scan(parts[1], parts.Length > 2 ? parts[2] : "") == 0) throw new InvalidOperationException("no hardware scanner (--manufacturer Honeywell)");
                     break;
+                case "broadcast":
+                    if (Host.Broadcast(new Android.Content.Intent(parts[1], parts.Length > 2 ? Android.Net.Uri.Parse(parts[2]) : null)) == 0) throw new ArgumentException("no receiver for " + parts[1]);
+                    break;
                 case "back":
                     Host.Back();
                     break;
@@ -117,7 +121,7 @@ namespace AndroidHost
                 case "quit":
                     return null;
                 default:
-                    throw new ArgumentException("commands: type ID TEXT | click ID | press BUTTON | notify COMMAND | scan FORMAT TEXT | camera FILE | answer ok|cancel [KEY=VALUE ...] | network wifi|mobile|none | gps LAT LON | back | wait SECONDS | screen | quit");
+                    throw new ArgumentException("commands: type ID TEXT | click ID | press BUTTON | notify COMMAND | scan FORMAT TEXT | broadcast ACTION [DATA] | camera FILE | answer ok|cancel [KEY=VALUE ...] | network wifi|mobile|none | gps LAT LON | back | wait SECONDS | screen | quit");
             }
             Host.Settle();
             return Host.Screen();

@@ -125,9 +125,12 @@ namespace WellanorMobile.Tests
             LoggedIn(() =>
             {
                 int mark = Mark();
-                foreach (var step in new[] { "scan QR off1", "notify #action|barcode#func|enable", "scan QR on1", "notify #action|barcode#func|disable",
-                    "scan QR off2", "notify #action|barcode#func|enable2", "scan Code128 on2", "notify #action|barcode#func|cleanup", "scan QR off3" })
-                    Launcher.Command(step);
+                foreach (var step in new[] { "off1", "enable", "on1", "disable", "off2", "enable2", "on2", "cleanup", "off3" })
+                {
+                    if (step.StartsWith("o")) global::Honeywell.AIDC.CrossPlatform.BarcodeReader.Scan("QR", step);
+                    else Browser.View.CallInterface("Xamarin", "Notify", "#action|barcode#func|" + step);
+                }
+                Host.Settle();
                 string printed = Since(mark);
                 Assert.Equal(new[] { "on1", "on2" }, printed.Split("BarcodeReceived('").Skip(1).Select(s => s.Split('\'')[0]));
 

@@ -83,9 +83,14 @@ namespace WellanorMobile.Tests
         [Fact]
         public void LoginOpensTheStartPage()
         {
-            string screen = phone.Login(phone.Server.AddDriver());
+            int mark = Host.Log.Count;
+            var login = phone.Server.AddDriver();
+            string screen = phone.Login(login);
             Assert.Contains("[screen] BrowserActivity", screen);
             Assert.Contains("http://mobility/start.html", screen);
+            Assert.Contains($"info_service: Wellanor Example 1.0.0/1.0.0\n  info_login: {login.Username}/truck\n  info_server: Testserver 1.0.0\n  info_noofmessages: 0 (green)", screen.Replace("\r", ""));
+            lock (Host.Log) Assert.Contains("[dialog] progress: Anmeldung am Server...\n[dialog] progress: Laden der Konfiguration...", string.Join("\n", Host.Log.GetRange(mark, Host.Log.Count - mark)));
+            lock (Host.Log) Assert.Contains("[dialog] progress: Prüfe Aktualisierungen...\n[activity] BrowserActivity", string.Join("\n", Host.Log.GetRange(mark, Host.Log.Count - mark)));
             Assert.Contains("[screen] LoginActivity", phone.Logout());
         }
     }
