@@ -159,7 +159,7 @@ namespace Wellanor.Mobile.Droid.Action
 
         public Task OnStartNaviAction13(double latitude, double longitude)
         {
-            string navigationUri = $"http://maps.google.com/maps?f=d&hl=en&daddr={latitude},{longitude}";
+            string navigationUri = FormattableString.Invariant($"http://maps.google.com/maps?f=d&hl=en&daddr={latitude},{longitude}");
 
             Android.Net.Uri gmmIntentUri = Android.Net.Uri.Parse(navigationUri);
             Intent navigationIntent = new Intent(Intent.ActionView, gmmIntentUri);
@@ -510,6 +510,7 @@ namespace Wellanor.Mobile.Droid.Action
                         share.PutExtra(Intent.ExtraText, "Sharing some images from android!");
 
                         CurrentActivity.StartActivity(Intent.CreateChooser(share, "Share Image"));
+                        result.SetResult(true);
 
                         return result.Task;
                     }
@@ -913,7 +914,7 @@ namespace Wellanor.Mobile.Droid.Action
         protected void OnActivityResult(int requestCode, Android.App.Result resultCode, Intent data)
         {
             String result = "";
-            if (requestCode == 11)
+            if (requestCode == 11 || requestCode == 10)
             {
                 Bundle returnedbundle = data.Extras;
                 if (returnedbundle != null)
@@ -965,6 +966,7 @@ namespace Wellanor.Mobile.Droid.Action
                     {
 
                         i = manager.GetLaunchIntentForPackage(app.ActivityInfo.TaskAffinity);
+                        generalNFCTestTask = nfcTestTask = new TaskCompletionSource<string>();
                         activity.StartActivity(i, 10, OnActivityResult);
 
                         string nfcTest = await generalNFCTestTask.Task;
