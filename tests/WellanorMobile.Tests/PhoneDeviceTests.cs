@@ -122,6 +122,7 @@ namespace WellanorMobile.Tests
         public void HoneywellScansReachThePageOnlyWhileSubscribedAndTheNfcReadersAnswer()
         {
             Honeywell();
+            Assert.Equal("Internal", Launcher.App.Container.Resolve<Wellanor.Mobile.UI.Utils.IClientInfo>().GetDevice().BarcodeDevice);
             LoggedIn(() =>
             {
                 int mark = Mark();
