@@ -94,7 +94,7 @@ namespace WellanorMobile.Tests
                 Assert.InRange(log.IndexOf("[js] window.external"), log.IndexOf("[page] Auftrag (http://mobility/start.html)"), int.MaxValue);
                 Assert.Contains(Browser.View.Scripts, s => s.Contains("window.external") && s.Contains("mob.notify = function"));
 
-                Goto("info.html");
+                Assert.Contains($"<div id=\"appUser\">{login.Username} truck</div>", Goto("info.html"));
                 Launcher.Command("back");
                 Assert.True(Host.WaitFor(() => Browser.View.Url == "http://mobility/start.html"));
 
@@ -179,12 +179,14 @@ namespace WellanorMobile.Tests
         public void HoneywellScanOfTheQrCodeLogsInAndOtherCodesAreRefused()
         {
             var login = phone.Server.AddDriver();
-            string qr = ServerFixture.DecodeQr(phone.Server.Admin.CreateQrCode(phone.Server.Token, login.Server, login.Username, false, "truck", false, true));
+            string Code(bool logsIn) => ServerFixture.DecodeQr(phone.Server.Admin.CreateQrCode(phone.Server.Token, login.Server, login.Username, false, "truck", false, logsIn));
             using (var child = new ChildPhone())
             {
-                child.Send("scan Code128 12345", "scan DATAMATRIX 0815", "scan QR {\"Server\":");
-                Assert.True(child.WaitFor(o => o.Split("[toast] Ungültiger oder fehlerhafter QR Anmeldecode").Length == 4));
-                child.Send("scan QR " + qr);
+                child.Send("scan Code128 12345", "scan DATAMATRIX 0815", "scan QR {\"Server\":", "scan QR " + Code(false), "screen");
+                Assert.True(child.WaitFor(o => o.Contains($"txvLoginName: {login.Username}\n") && o.Contains("txvLoginID: truck\n")));
+                Assert.Equal(4, child.Output.Split("[toast] Ungültiger oder fehlerhafter QR Anmeldecode").Length);
+                Assert.DoesNotContain("[dialog] progress", child.Output);
+                child.Send("scan QR " + Code(true));
                 Assert.True(child.WaitFor(o => o.Contains("[page] Auftrag (http://mobility/start.html)")));
                 child.Send("screen");
                 Assert.True(child.WaitFor(o => o.Contains($"info_login: {login.Username}/truck")));
