@@ -760,6 +760,7 @@ namespace Android.OS
     public class Handler : Java.Lang.Object
     {
         readonly List<Timer> timers = new List<Timer>();
+        int generation;
 
         public bool Post(Action action) { Host.Post(action); return true; }
         public bool Post(Java.Lang.IRunnable runnable) => Post(runnable.Run);
@@ -770,9 +771,14 @@ namespace Android.OS
             Timer timer = null;
             timer = new Timer(_ =>
             {
-                lock (timers) if (!timers.Remove(timer)) return;
+                int due;
+                lock (timers)
+                {
+                    if (!timers.Remove(timer)) return;
+                    due = generation;
+                }
                 timer.Dispose();
-                Host.Post(action);
+                Host.Post(() => { if (due == Volatile.Read(ref generation)) action(); });
             });
             lock (timers) timers.Add(timer);
             timer.Change(Math.Max(0, delayMillis), Timeout.Infinite);
@@ -783,6 +789,7 @@ namespace Android.OS
         {
             lock (timers)
             {
+                Interlocked.Increment(ref generation);
                 foreach (var t in timers) t.Dispose();
                 timers.Clear();
             }

@@ -44,7 +44,7 @@ namespace WellanorMobile.Tests
 
         static void CloseDialogs()
         {
-            while (Host.TopDialog != null) Launcher.Command("back");
+            while (Host.TopDialog != null) Host.Back();
         }
 
         static string Page(string command, string url)
@@ -246,8 +246,8 @@ namespace WellanorMobile.Tests
                 Assert.True(Host.WaitFor(() => Since(mark).Contains("[js] SetMessageReceived()\n[dialog] Hinweis: Neue Daten erhalten [Startseite]\n[sound] beep")));
                 CloseDialogs();
 
-                Launcher.Command("gps 48.137 11.575");
-                Notify("#action|data#func|submit#formorder~%2Forder%2Fstatus|erledigt");
+                Android.Locations.LocationManager.Fix(48.137, 11.575, 0);
+                Browser.View.CallInterface("Xamarin", "Notify", "#action|data#func|submit#formorder~%2Forder%2Fstatus|erledigt");
                 string received = "";
                 Assert.True(Host.WaitFor(() =>
                 {
