@@ -11,6 +11,7 @@ using Unity;
 using Wellanor.Mobile.UI.Config;
 using Wellanor.Mobile.UI.Storage;
 using Xunit;
+using static WellanorMobile.Tests.PhoneFixture;
 
 namespace WellanorMobile.Tests
 {
@@ -26,17 +27,6 @@ namespace WellanorMobile.Tests
 
         static string Notify(string command) => Launcher.Command("notify " + command);
 
-        static BrowserActivity Browser => (BrowserActivity)Host.Top;
-
-        static string Since(int mark)
-        {
-            lock (Host.Log) return string.Join("\n", Host.Log.Skip(mark));
-        }
-
-        static int Mark()
-        {
-            lock (Host.Log) return Host.Log.Count;
-        }
 
         static void Printed(int mark, string text) => Assert.True(Host.WaitFor(() => Since(mark).Contains(text)), "not printed: " + text);
 

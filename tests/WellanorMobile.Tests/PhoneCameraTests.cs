@@ -11,6 +11,7 @@ using Wellanor.Mobile.Droid.Medias;
 using Wellanor.Mobile.Model;
 using Wellanor.Mobile.UI.Medias;
 using Xunit;
+using static WellanorMobile.Tests.PhoneFixture;
 using Bitmap = Android.Graphics.Bitmap;
 
 namespace WellanorMobile.Tests
@@ -47,11 +48,6 @@ namespace WellanorMobile.Tests
             }
             return phone.Server.Transfer(phone.Server.Office).Receive().Messages
                 .Where(m => m.Owner?.Name == login.Username && m.MessageType.Name == Media.MESSAGETYPENAME).ToList();
-        }
-
-        static string Since(int mark)
-        {
-            lock (Host.Log) return string.Join("\n", Host.Log.Skip(mark));
         }
 
         /// <summary>Notifies a camera func, answers the camera app and returns what was printed.</summary>

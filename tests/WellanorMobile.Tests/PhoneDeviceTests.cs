@@ -16,6 +16,7 @@ using Wellanor.Mobile.Droid.Barcodes;
 using Wellanor.Mobile.Model;
 using Wellanor.Mobile.UI.SecLock;
 using Xunit;
+using static WellanorMobile.Tests.PhoneFixture;
 
 namespace WellanorMobile.Tests
 {
@@ -29,11 +30,6 @@ namespace WellanorMobile.Tests
         readonly PhoneFixture phone;
         public PhoneDeviceTests(PhoneFixture phone) { this.phone = phone; }
 
-        static BrowserActivity Browser => (BrowserActivity)Host.Top;
-
-        static int Mark() { lock (Host.Log) return Host.Log.Count; }
-
-        static string Since(int mark) { lock (Host.Log) return string.Join("\n", Host.Log.Skip(mark)); }
 
         static string Notify(string command, string expect)
         {

@@ -14,6 +14,7 @@ using Wellanor.Mobile.Droid.Activities;
 using Wellanor.Mobile.Model;
 using Wellanor.Mobile.UI.Config;
 using Xunit;
+using static WellanorMobile.Tests.PhoneFixture;
 
 namespace WellanorMobile.Tests
 {
@@ -27,17 +28,6 @@ namespace WellanorMobile.Tests
         readonly PhoneFixture phone;
         public PhoneLoginTests(PhoneFixture phone) { this.phone = phone; }
 
-        static BrowserActivity Browser => (BrowserActivity)Host.Top;
-
-        static string Since(int mark)
-        {
-            lock (Host.Log) return string.Join("\n", Host.Log.Skip(mark));
-        }
-
-        static int Mark()
-        {
-            lock (Host.Log) return Host.Log.Count;
-        }
 
         static void CloseDialogs()
         {

@@ -25,6 +25,21 @@ namespace WellanorMobile.Tests
             StartScreen = Launcher.Start("--data", Host.DataDirectory);
         }
 
+        public static Wellanor.Mobile.Droid.Activities.BrowserActivity Browser => (Wellanor.Mobile.Droid.Activities.BrowserActivity)Host.Top;
+
+        /// <summary>
+        /// Where the printed lines stand now, and what was printed since such a mark.
+        /// </summary>
+        public static int Mark()
+        {
+            lock (Host.Log) return Host.Log.Count;
+        }
+
+        public static string Since(int mark)
+        {
+            lock (Host.Log) return string.Join("\n", System.Linq.Enumerable.Skip(Host.Log, mark));
+        }
+
         /// <summary>
         /// Types the login into the login screen and clicks Login; returns the screen once the
         /// browser shows its start page.
