@@ -414,17 +414,8 @@ namespace Wellanor.Mobile.Server
             }
         }
 
-        [DllImport("libc.so.6", EntryPoint = "dlopen")]
-        private static extern IntPtr DlOpen(string file, int mode);
-
-        /// <summary>
-        /// SkiaSharp's Linux library calls uuid_parse without naming libuuid, so it is loaded
-        /// globally first (RTLD_NOW | RTLD_GLOBAL).
-        /// </summary>
         private static byte[] QrPng(string text)
         {
-            if (OperatingSystem.IsLinux())
-                DlOpen("libuuid.so.1", 0x102);
             var writer = new BarcodeWriterPixelData()
             {
                 Format = BarcodeFormat.QR_CODE,
