@@ -37,17 +37,17 @@ namespace Wellanor.Mobile.Api
 
         public void DeleteUser(string token, string username)
         {
-            Delete($"/users/{username}", token);
+            Delete($"/users/{Uri.EscapeDataString(username)}", token);
         }
 
         public void InsertOrUpdateUserConfig(string token, string username, byte[] config)
         {
-            PostBytes($"/users/{username}/config", config, token);
+            PostBytes($"/users/{Uri.EscapeDataString(username)}/config", config, token);
         }
 
         public void DeleteUserConfig(string token, string username)
         {
-            Delete($"/users/{username}/config", token);
+            Delete($"/users/{Uri.EscapeDataString(username)}/config", token);
         }
 
         public void InsertOrUpdateIdentification(string token, string identification, string password)
@@ -60,7 +60,7 @@ namespace Wellanor.Mobile.Api
 
         public void DeleteIdentification(string token, string identification)
         {
-            Delete($"/identifications/{identification}", token);
+            Delete($"/identifications/{Uri.EscapeDataString(identification)}", token);
         }
 
         public byte[] CreateQrCode(

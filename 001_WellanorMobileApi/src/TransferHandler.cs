@@ -498,6 +498,8 @@ namespace Wellanor.Mobile.Api
                     }
 
                     return responseEntity;
+                } catch (HttpResponseException) {
+                    throw;
                 } catch (Exception) {
                     throw new HttpResponseException() {
                         Error = Encoding.UTF8.GetString(responseData),

@@ -48,7 +48,7 @@ namespace Wellanor.Mobile.Model
             {
                 var dev = obj as Device;
 
-                return dev.DeviceId.Equals(this.DeviceId);
+                return Equals(dev.DeviceId, this.DeviceId);
             }
 
             return base.Equals(obj);

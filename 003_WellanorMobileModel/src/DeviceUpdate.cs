@@ -34,7 +34,7 @@ namespace Wellanor.Mobile.Model
             {
                 var dev = obj as DeviceUpdate;
 
-                return dev.DeviceId.Equals(this.DeviceId);
+                return Equals(dev.DeviceId, this.DeviceId);
             }
 
             return base.Equals(obj);

@@ -17,13 +17,13 @@ namespace Wellanor.Mobile.Model
         }
 
         /// <summary>
-        /// The message text is inserted unescaped. Stack lines are joined with "&lt;br/&gt;" inside
+        /// The message text is escaped for XML. Stack lines are joined with "&lt;br/&gt;" inside
         /// CDATA, so they stay literal text.
         /// </summary>
         public static string CreateXml(Exception exc)
         {
             var xml = "<error>" +
-                        "<message>" + exc.Message + "</message>" +
+                        "<message>" + System.Security.SecurityElement.Escape(exc.Message) + "</message>" +
                         "<stack>";
 
             if (exc.StackTrace != null)

@@ -210,9 +210,9 @@ namespace Wellanor.Mobile.UI
             await Semaphore.WaitAsync();
             try
             {
-                // Proceeds only when NoInetConnection is true; when it is false the method logs
-                // "no connection" and returns without calling the server.
-                if (!Container.Resolve<IClientInfo>().NoInetConnection)
+                // Without a connection the method logs "no connection" and returns without calling
+                // the server.
+                if (Container.Resolve<IClientInfo>().NoInetConnection)
                 {
                     Log.Debug("Receiving messages aborted (no connection).");
                     return;
@@ -382,9 +382,8 @@ namespace Wellanor.Mobile.UI
             await Semaphore.WaitAsync();
             try
             {
-                // Sending proceeds only when NoInetConnection is true; when it is false the log
-                // stays on the device and is not cleared.
-                if (!Container.Resolve<IClientInfo>().NoInetConnection)
+                // Without a connection the log stays on the device and is not cleared.
+                if (Container.Resolve<IClientInfo>().NoInetConnection)
                 {
                     Log.Debug("Sending log aborted (no connection).");
                     return;
@@ -529,10 +528,9 @@ namespace Wellanor.Mobile.UI
             await SemaphoreTransfer.WaitAsync();
             try
             {
-                // Proceeds only when NoInetConnection is true. On the early return
-                // LastOperationSuccessful is set to false, but OperationStarted and
-                // OperationCompleted are not raised.
-                if (!Container.Resolve<IClientInfo>().NoInetConnection)
+                // Without a connection LastOperationSuccessful is set to false, but
+                // OperationStarted and OperationCompleted are not raised.
+                if (Container.Resolve<IClientInfo>().NoInetConnection)
                 {
                     LastOperationSuccessful = false;
                     NotifyPropertyChange("LastOperationSuccessful");
@@ -591,6 +589,8 @@ namespace Wellanor.Mobile.UI
                             // transfers.
                             if ((await SendIndividualMessageAsync(message)))
                                 queue.Remove(message);
+                            else
+                                queueMessages.Remove(message);
                         }
                     }
 
@@ -598,11 +598,13 @@ namespace Wellanor.Mobile.UI
                     {
                         if ((await SendIndividualChangeMessageAsync(changeMessage)))
                             queue.Remove(changeMessage);
+                        else
+                            queueMessages.Remove(changeMessage);
                     }
 
-                    // Every message loaded at the start is removed here, including those whose
-                    // individual send returned false. Messages queued while sending ran were not
-                    // loaded, so they remain.
+                    // Every message sent is removed here; those whose individual send returned
+                    // false stay queued. Messages queued while sending ran were not loaded, so they
+                    // remain.
                     await Semaphore.WaitAsync();
                     try
                     {
@@ -869,9 +871,9 @@ namespace Wellanor.Mobile.UI
             await Semaphore.WaitAsync();
             try
             {
-                // Proceeds only when NoInetConnection is true; when it is false no cached schemas
-                // are fetched and no operation events are raised.
-                if (!Container.Resolve<IClientInfo>().NoInetConnection)
+                // Without a connection no cached schemas are fetched and no operation events are
+                // raised.
+                if (Container.Resolve<IClientInfo>().NoInetConnection)
                 {
                     Log.Debug("ReceiveCachedSchemas messages aborted (no connection).");
                     return;

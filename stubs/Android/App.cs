@@ -212,8 +212,10 @@ namespace Android.Content.PM
     {
         public string PackageName { get; set; }
         public string Name { get; set; }
+        public string Label { get; set; }
         public string DataDir { get; set; }
         public int Uid { get; set; } = 10001;
+        public string LoadLabel(PackageManager pm) => Label ?? PackageName;
     }
 
     public class PackageInfo : Java.Lang.Object
@@ -261,7 +263,8 @@ namespace Android.Content.PM
             if (packageName != Host.PackageName && Host.Apps.All(a => a.Package != packageName)) throw new NameNotFoundException(packageName);
             var label = packageName == Host.PackageName
                 ? (string)Host.Manifest.Element("application")?.Attribute(Host.AndroidNs + "label") : Host.Apps.First(a => a.Package == packageName).Label;
-            return new ApplicationInfo { PackageName = packageName, Name = label, DataDir = Host.Directory(Path.Combine("data", packageName)), Uid = 10001 + Host.Apps.FindIndex(a => a.Package == packageName) + 1 };
+            var name = packageName == Host.PackageName ? (string)Host.Manifest.Element("application")?.Attribute(Host.AndroidNs + "name") : null;
+            return new ApplicationInfo { PackageName = packageName, Name = name, Label = label, DataDir = Host.Directory(Path.Combine("data", packageName)), Uid = 10001 + Host.Apps.FindIndex(a => a.Package == packageName) + 1 };
         }
 
         public IList<ApplicationInfo> GetInstalledApplications(PackageInfoFlags flags)

@@ -70,8 +70,8 @@ namespace WellanorMobile.Tests
     {
         public InternetConnectionType Connection { get; set; } = InternetConnectionType.WLAN;
         public InternetConnectionType GetInetConnection() => Connection;
-        // As on the phone: NoInetConnection is true while a connection exists, and no connection counts as slow.
-        public bool NoInetConnection => Connection != InternetConnectionType.None;
+        // As on the phone: no connection counts as slow.
+        public bool NoInetConnection => Connection == InternetConnectionType.None;
         public bool SlowInetConnection => Connection == InternetConnectionType.None || Connection == InternetConnectionType.SlowWWAN;
         public string DeviceId => "device-1";
         public VersionInfo Version { get; } = new VersionInfo("1.0.0");

@@ -46,6 +46,7 @@ namespace WellanorMobile.Tests
             Assert.Equal("5", doc.Root.Element("stop").Element("qty").Value);
             Assert.Equal("A", doc.Root.Element("stop").Element("name").Value);
             Assert.Null(doc.Root.Element("missing"));
+            Assert.Equal("a < b & c", XDocument.Parse(ExceptionSchema.CreateXml(new Exception("a < b & c"))).Root.Element("message").Value);
         }
 
         static async Task<UserConfiguration> LoadConfig(LibraryFixture fixture, string configXml)
@@ -196,6 +197,9 @@ namespace WellanorMobile.Tests
             var data = page.Elements().First();
             Assert.Equal("tour.v1", data.Attribute("id").Value);
             Assert.Equal("{\"a\":\"<b>\"}", data.Value);
+
+            html = HtmlComposer.InsertJsonData("<html><body><div data-role='page' id='p1'/><div data-role='page' id='p2'/></body></html>", "{}", "t");
+            Assert.Equal("t", XDocument.Parse(html).Root.Element("body").Element("div").Elements().First().Attribute("id").Value);
 
             html = HtmlComposer.InsertJsonData("<html><body><p>x</p></body></html>", "{}", "t");
             Assert.Equal("t", XDocument.Parse(html).Root.Element("body").Elements().First().Attribute("id").Value);

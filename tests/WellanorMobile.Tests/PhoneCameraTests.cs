@@ -98,7 +98,7 @@ namespace WellanorMobile.Tests
             });
 
             Assert.Contains("[intent] android.media.action.IMAGE_CAPTURE output=file://", first);
-            Assert.DoesNotContain("[js]", first);
+            Assert.Contains("[js] PictureReceived('A12,data:image/jpg;base64,", first);
             Assert.Contains("[js] document.getElementById('containerImg2').style.visibility='visible'", second);
             using (var picture = Picture(second, @"PictureReceived\('A12,data:image/jpg;"))
             {

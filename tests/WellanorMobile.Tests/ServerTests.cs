@@ -1,10 +1,15 @@
 using System;
 using System.Linq;
+using System.IO;
 using System.Net;
 using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading.Tasks;
+using Newtonsoft.Json;
 using Wellanor.Mobile.Api;
 using Wellanor.Mobile.Model;
+using Wellanor.Mobile.Model.Service;
 using Xunit;
 
 namespace WellanorMobile.Tests
@@ -114,6 +119,34 @@ namespace WellanorMobile.Tests
             var error = await Assert.ThrowsAsync<HttpResponseException>(() => fixture.Transfer(new User { Name = "nobody", Password = "x" }).ReceiveAsync());
             Assert.Equal(("Unbekannter Benutzer.", 401), (error.Message, error.ErrorCode));
             Assert.Contains("nobody", error.Details);
+        }
+
+        [Fact]
+        public async Task VerifiedRepliesCarryingAnErrorArriveWithThatError()
+        {
+            var user = new User { Name = "driver", Password = PasswordHasher.Create("pw") };
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            var url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            using (var listener = new HttpListener())
+            {
+                listener.Prefixes.Add(url + "/");
+                listener.Start();
+                var reply = Task.Run(async () =>
+                {
+                    var context = await listener.GetContextAsync();
+                    var request = JsonConvert.DeserializeObject<GetServerRequest>(new StreamReader(context.Request.InputStream).ReadToEnd());
+                    var entity = new GetServerResponse { Info = new ExceptionInfo { ErrorMessage = "Gesperrt.", ErrorDetails = "locked", ErrorCode = 423 } };
+                    entity.ResponseSignature = Sodium.PublicKeyAuth.SignDetached(Encoding.UTF8.GetBytes(SignatureUtil.GetStringForSigning(entity)), user.SignKeyPair.PrivateKey);
+                    var sealedReply = Sodium.SecretBox.Create(JsonConvert.SerializeObject(entity), request.RequestNonce, user.PublicKey);
+                    await context.Response.OutputStream.WriteAsync(sealedReply);
+                    context.Response.Close();
+                });
+                var error = await Assert.ThrowsAsync<HttpResponseException>(() => new TransferHandler(user, null, url).GetServerAsync());
+                await reply;
+                Assert.Equal(("Gesperrt.", "locked", 423), (error.Message, error.Details, error.ErrorCode));
+            }
         }
 
         [Fact]

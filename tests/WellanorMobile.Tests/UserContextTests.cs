@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Wellanor.Mobile.Api;
@@ -128,6 +129,7 @@ namespace WellanorMobile.Tests
         [Fact]
         public async Task SendMessagesSendsPlainAndChangeMessagesOfTheConnectionsQueues()
         {
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             var app = await LoggedIn(fixture);
             SendOrder(app, "Container abholen");
             await new ReceiveMessagesTask { Context = app.Context }.Process();
@@ -146,10 +148,22 @@ namespace WellanorMobile.Tests
             Assert.Equal(0, app.Context.NoOfMessages);
             var location = Assert.Single(OfficeReceives(app, t => t.Receive().Messages));
             Assert.Equal((Location.MESSAGETYPENAME, "office"), (location.MessageType.Name, location.Receiver.Single().Name));
-            Assert.Contains("<lat>", location.Data);
+            Assert.Contains("<lat>50.5</lat>", location.Data);
             var change = Assert.Single(OfficeReceives(app, t => t.ReceiveChanges().ChangeMessages));
             Assert.Contains("<value>done</value>", change.Data);
             Assert.Contains($"<user>{app.Context.User.Name}</user>", change.Data);
+        }
+
+        [Fact]
+        public async Task SendMessagesKeepsWhatTheServerDidNotTake()
+        {
+            var (device, loginData) = await OnceOnlineThenServerDown();
+            var app = new DriverApp(device);
+            await app.Context.Login(loginData);
+            app.Location.Position = new Location(50.5, 8.25, DateTime.Now);
+            await new LocationTask { Context = app.Context }.Process();
+            await new SendMessagesTask { Context = app.Context }.Process();
+            Assert.Equal(1, app.Context.NoOfMessages);
         }
 
         [Fact]

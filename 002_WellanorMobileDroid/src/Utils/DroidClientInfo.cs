@@ -66,7 +66,7 @@ namespace Wellanor.Mobile.Droid.Utils
             var device = new Device()
             {
                 DeviceId = DeviceId,
-                ApplicationName = Application.Context.PackageManager.GetPackageInfo(Application.Context.PackageName, 0).ApplicationInfo.Name,
+                ApplicationName = Application.Context.PackageManager.GetPackageInfo(Application.Context.PackageName, 0).ApplicationInfo.LoadLabel(Application.Context.PackageManager),
                 ApplicationVersion = Version.ToString(),
                 PackageId = Application.Context.PackageName,
                 OperatingSystem = $"Android {Build.VERSION.SdkInt} API {Build.VERSION.Sdk}",
@@ -104,13 +104,13 @@ namespace Wellanor.Mobile.Droid.Utils
         }
 
         /// <summary>
-        /// True whenever some connection exists, that is, whenever the type is not Offline.
+        /// True when there is no connection, that is, whenever the type is None.
         /// </summary>
         public bool NoInetConnection
         {
             get
             {
-                return GetInetConnection() != InternetConnectionType.None;
+                return GetInetConnection() == InternetConnectionType.None;
             }
         }
 
@@ -127,7 +127,7 @@ namespace Wellanor.Mobile.Droid.Utils
         }
 
         /// <summary>
-        /// Maps the radio technology to fast or slow. UMTS, EVDO, HSPA variants, eHRPD and LTE
+        /// Maps the radio technology to fast or slow. UMTS, EVDO, HSPA variants, eHRPD, LTE and NR
         /// count as fast; any type not listed counts as slow.
         /// </summary>
         private bool IsConnectionFast()
@@ -163,6 +163,8 @@ namespace Wellanor.Mobile.Droid.Utils
                 case NetworkType.Iden:
                     return false;
                 case NetworkType.Lte:
+                    return true;
+                case NetworkType.Nr:
                     return true;
                 case NetworkType.Unknown:
                     return false;

@@ -40,10 +40,12 @@ namespace Wellanor.Mobile.UI.Action
         /// </summary>
         public string GetJavascriptForInjection()
         {
-            var stream = this.GetType().GetTypeInfo().Assembly.GetManifestResourceStream(this.GetType().GetTypeInfo().Namespace + ".actions.js");
-            var bytes = new byte[stream.Length];
-            stream.Read(bytes, 0, (int)stream.Length);
-            return Encoding.UTF8.GetString(bytes, 0, bytes.Length);
+            using (var stream = this.GetType().GetTypeInfo().Assembly.GetManifestResourceStream(this.GetType().GetTypeInfo().Namespace + ".actions.js"))
+            {
+                var bytes = new byte[stream.Length];
+                stream.Read(bytes, 0, (int)stream.Length);
+                return Encoding.UTF8.GetString(bytes, 0, bytes.Length);
+            }
         }
 
         /// <summary>

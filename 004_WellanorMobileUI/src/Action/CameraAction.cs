@@ -49,8 +49,7 @@ namespace Wellanor.Mobile.UI.Action
             await mediaManager.SavePictureToDisk("test", media);
           }
           Context.SaveMessage(media);
-          // The first picture after a reset is cached and saved but not sent to the page.
-          if (pictureCounter > 1)
+          if (pictureCounter > 0)
           {
             await Context.Container.Resolve<IActionHandler>().OnGetPictureAction(pictureCache[parameters["ref"] + " " + pictureCounter.ToString()], "data:image/jpg;base64," + System.Convert.ToBase64String(media.Data), parameters["ref"],pictureCounter);
           }
@@ -171,9 +170,8 @@ namespace Wellanor.Mobile.UI.Action
       }
       else if (parameters.GetFuncParameter().Equals("pcitureQuality"))
       {
-        // TryParse overwrites this default with 0 when "quality" is not numeric.
-        int quality = 80;
-        int.TryParse(parameters["quality"], out quality);
+        // 80 when "quality" is not numeric.
+        int quality = int.TryParse(parameters["quality"], out var q) ? q : 80;
         mediaManager = Context.Container.Resolve<IMediaManager>();
         Media media = await mediaManager.TakePictureScaleQual(parameters["ref"], int.Parse(parameters["maxwidth"]),
         int.Parse(parameters["maxheight"]),quality);

@@ -26,7 +26,8 @@ namespace Wellanor.Mobile.UI.Extensions
        
         public void Extend(Message message)
         {
-            Context.Container.Resolve<ILocationProvider>()?.Position?.ExtendMessage(message);
+            if (Context.Container.IsRegistered<ILocationProvider>())
+                Context.Container.Resolve<ILocationProvider>()?.Position?.ExtendMessage(message);
         }
     }
 

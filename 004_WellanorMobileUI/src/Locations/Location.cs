@@ -29,8 +29,7 @@ namespace Wellanor.Mobile.UI.Locations
 
         public XDocument GetXmlDocument()
         {
-            // ToString() uses the current culture, so a comma may appear as the decimal separator.
-            var doc = new XDocument(new XElement("loc", new XElement("lat", Latitude.ToString()), new XElement("lng", Longitude.ToString()), new XElement("timestamp", XmlConvert.ToString(this.Timestamp))));
+            var doc = new XDocument(new XElement("loc", new XElement("lat", XmlConvert.ToString(Latitude)), new XElement("lng", XmlConvert.ToString(Longitude)), new XElement("timestamp", XmlConvert.ToString(this.Timestamp))));
 
             return doc;
         }

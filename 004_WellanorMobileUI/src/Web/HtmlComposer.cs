@@ -36,9 +36,8 @@ namespace Wellanor.Mobile.UI.Web
             List<HtmlNode> divNodes = htmlDoc.DocumentNode.Descendants("div").ToList();
             if (divNodes.Count > 0)
             {
-                // SingleOrDefault throws when more than one div has data-role="page", so the page
-                // must contain at most one such div.
-                body = divNodes.SingleOrDefault(p => p.Attributes.Contains("data-role") && p.Attributes["data-role"].Value.Equals("page", StringComparison.CurrentCultureIgnoreCase));
+                // With several divs with data-role="page", the data goes into the first.
+                body = divNodes.FirstOrDefault(p => p.Attributes.Contains("data-role") && p.Attributes["data-role"].Value.Equals("page", StringComparison.CurrentCultureIgnoreCase));
             }
             if (body == null)
             {
