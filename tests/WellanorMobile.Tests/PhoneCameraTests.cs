@@ -152,6 +152,35 @@ namespace WellanorMobile.Tests
         }
 
         [Fact]
+        public void OnAndroid10ThePhotoComesBackAndAnEmptyCaptureOrAMissingCameraEndsTheRequest()
+        {
+            string photo = Jpeg(320, 240, c => { }), empty = null, missing = null;
+            var sent = Run(() =>
+            {
+                try
+                {
+                    Host.SdkLevel = 29;
+                    Assert.Contains("output=", Take("picture" + Size, "ok image=" + photo));
+                    Assert.Contains("output=", Take("pictureBrand11" + Size + "#documenttype|POD", "ok image=" + photo));
+                    Host.SdkLevel = 28;
+                    empty = Take("pictureBrand" + Size + "#documenttype|POD", "ok");
+                }
+                finally { Host.SdkLevel = 30; }
+                Host.Apps.RemoveAll(a => a.Package == "com.horner.eazybreezycamera");
+                missing = Launcher.Command("notify #action|camera#func|pictureBrandTest" + Size + "#documenttype|POD");
+            });
+
+            Assert.Equal(new[] { (320, 240), (320, 240) }, sent.Select(m =>
+            {
+                using (var picture = SKBitmap.Decode(Convert.FromBase64String(Regex.Match(m.Data, "<data>(.*)</data>").Groups[1].Value)))
+                    return (picture.Width, picture.Height);
+            }));
+            Assert.Contains("[js] validate('False', 'POD')", empty);
+            Assert.DoesNotContain("[dialog]", missing);
+            Assert.Null(Host.Pending);
+        }
+
+        [Fact]
         public void OcrShowsTheMonochromePictureAndWritesTheReadTextToThePage()
         {
             string word = Jpeg(900, 300, c => c.DrawText("Rechnung", 40, 190, new SKFont(SKTypeface.FromFile("/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf"), 110), new SKPaint { Color = SKColors.Black }));

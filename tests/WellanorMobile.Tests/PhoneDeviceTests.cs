@@ -14,6 +14,7 @@ using Wellanor.Jedi.Mobile.Droid.NFC;
 using Wellanor.Mobile.Droid.Activities;
 using Wellanor.Mobile.Droid.Barcodes;
 using Wellanor.Mobile.Model;
+using Wellanor.Mobile.UI.Medias;
 using Wellanor.Mobile.UI.SecLock;
 using Xunit;
 using static WellanorMobile.Tests.PhoneFixture;
@@ -246,6 +247,11 @@ namespace WellanorMobile.Tests
                 Host.Settle();
                 Assert.Equal("[intent] android.intent.action.DIAL data=tel:0123456789\n[js] $('#popupComments').popup('open');\n[js] $('#startSowanaBtn').click();\n"
                     + "[js] $('#comments').append(\"Ware \\\"beschädigt\\\"\");", string.Join("\n", Since(mark).Split('\n').Where(l => !l.Contains("RECOGNIZE_SPEECH"))));
+
+                var speech = Launcher.App.Container.Resolve<IMediaManager>().SpeechControl();
+                Assert.True(Host.WaitFor(() => Host.Pending != null));
+                Host.Deliver(Result.Ok, new Intent().PutStringArrayListExtra(Android.Speech.RecognizerIntent.ExtraResults, new[] { "hallo" }));
+                Assert.True(speech.Wait(5000));
             });
         }
 

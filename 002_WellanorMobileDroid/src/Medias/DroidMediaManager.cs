@@ -50,8 +50,8 @@ namespace Wellanor.Mobile.Droid.Medias
         private  int width;
         private  int height;
         /// <summary>
-        /// Stamped into every Media as OrderLineNo; the shorter TakePictureWithBrand overload
-        /// resets it to empty, other entry points keep whatever the previous call left.
+        /// Stamped into every Media as OrderLineNo; every entry point without a line number resets
+        /// it to empty.
         /// </summary>
         private string lineNo = "";
         /// <summary>
@@ -68,18 +68,23 @@ namespace Wellanor.Mobile.Droid.Medias
             else
             {
                 this.reference = reference;
+                this.documentType = null;
                 this.width = width;
                 this.height = height;
+                lineNo = "";
 
                 var intent = new Intent(MediaStore.ActionImageCapture);
 
                 taskPictureTask = new TaskCompletionSource<Media>();
 
-                // On Android 10 no output file is passed and request code 1312 is used.
-                // OnActivityResult then reads from imageUri, which only the TakePictureWithBrand
-                // overloads fill in.
+                // On Android 10 the photo goes to a new MediaStore row under request code 1312;
+                // OnActivityResult reads it back through imageUri.
                 if (Build.VERSION.SdkInt == BuildVersionCodes.Q) // QUICK-FIX ohne Camera2-API
                 {
+                    ContentValues values = new ContentValues();
+                    values.Put(MediaStore.Images.Media.InterfaceConsts.MimeType, "image/jpeg");
+                    imageUri = activity.ContentResolver.Insert(MediaStore.Images.Media.ExternalContentUri, values);
+                    intent.PutExtra(MediaStore.ExtraOutput, imageUri);
                     activity.StartActivity(intent, 1312, OnActivityResult);
                 }
                 else
@@ -111,8 +116,10 @@ namespace Wellanor.Mobile.Droid.Medias
             else
             {
                 this.reference = reference;
+                this.documentType = null;
                 this.width = width;
                 this.height = height;
+                lineNo = "";
                 if(quality != null)
                 {
                     // Persists beyond this call, so later captures keep this quality until it is
@@ -126,6 +133,10 @@ namespace Wellanor.Mobile.Droid.Medias
 
                 if (Build.VERSION.SdkInt == BuildVersionCodes.Q) // QUICK-FIX ohne Camera2-API
                 {
+                    ContentValues values = new ContentValues();
+                    values.Put(MediaStore.Images.Media.InterfaceConsts.MimeType, "image/jpeg");
+                    imageUri = activity.ContentResolver.Insert(MediaStore.Images.Media.ExternalContentUri, values);
+                    intent.PutExtra(MediaStore.ExtraOutput, imageUri);
                     activity.StartActivity(intent, 1312, OnActivityResult);
                 }
                 else
@@ -145,8 +156,8 @@ namespace Wellanor.Mobile.Droid.Medias
         /// <summary>
         /// Draws a filled gray band from Left = posX to Right = bgSizeX and Top = 1 to Bottom =
         /// bgSizeY, then red text at (posX, posY). With the callers' 0 widths the band has no area,
-        /// so only the text shows. Draws onto the passed bitmap, which must be mutable. Returns
-        /// null on any failure.
+        /// so only the text shows. Draws onto the passed bitmap, which must be mutable. On any
+        /// failure the bitmap is returned as it is.
         /// </summary>
         private Bitmap AddTextToBitmap(Bitmap bitmap, String text, int posX, int posY, int textSize, int bgSizeX, int bgSizeY)
         {
@@ -184,7 +195,7 @@ namespace Wellanor.Mobile.Droid.Medias
             }
             catch(Exception)
             {
-                return null;
+                return bitmap;
             }
         }
 
@@ -249,15 +260,18 @@ namespace Wellanor.Mobile.Droid.Medias
         }
 
         /// <summary>
-        /// Only request code 10 with Result.Ok writes into mFilterText. The request is launched
-        /// with code 0, and nothing here completes speechRecognizer.
+        /// Only the request's own code 0 with Result.Ok writes into mFilterText. Any result
+        /// completes speechRecognizer, a cancel with null, since the activity calls this only once.
         /// </summary>
         protected void OnSpeechActivityResult(int requestCode, Result resultCode, Intent data)
         {
             if (resultCode == Result.Canceled)
+            {
+                speechRecognizer.TrySetResult(null);
                 return;
+            }
 
-            if (requestCode == 10 && resultCode == Result.Ok)
+            if (requestCode == 0 && resultCode == Result.Ok)
             {
                 var matches = data.GetStringArrayListExtra(Android.Speech.RecognizerIntent.ExtraResults);
                 if (matches.Count == 0)
@@ -270,6 +284,7 @@ namespace Wellanor.Mobile.Droid.Medias
                     mFilterText.Text = textInput;
                 }
             }
+            speechRecognizer.TrySetResult(new Speech());
         }
 
         /// <summary>
@@ -339,11 +354,11 @@ namespace Wellanor.Mobile.Droid.Medias
             else if (requestCode == 2)
             {
                 Android.Graphics.Bitmap bitmap = null;
-                // Expects a byte[] under "data". Missing extras throw. A null array returns
-                // without completing the task.
-                var bitmapData = (byte[]) data.Extras.Get("data");
+                // Expects a byte[] under "data". No intent, extras or array completes with null.
+                var bitmapData = (byte[]) data?.Extras?.Get("data");
                 if (bitmapData == null)
                 {
+                    taskPictureTask.SetResult(null);
                     return;
                 }
                 bitmap = BitmapFactory.DecodeByteArray(bitmapData, 0, bitmapData.Length);
@@ -367,13 +382,15 @@ namespace Wellanor.Mobile.Droid.Medias
                     taskPictureTask.SetResult(pic);
                     return;
                 }
+                // An undecodable thumbnail completes with null.
+                taskPictureTask.SetResult(null);
             }
             else
             {
                 
 
                 // ExifInterface must read the same path given as ExtraOutput when the capture was
-                // launched. If it fails, the method returns and the caller is never completed.
+                // launched. If it fails, e.g. the camera wrote nothing, the result is null.
                 ExifInterface ei = null;
                 try
                 {
@@ -382,7 +399,7 @@ namespace Wellanor.Mobile.Droid.Medias
                 }
                 catch (Exception)
                 {
-
+                    taskPictureTask.SetResult(null);
                     return;
                 }
 
@@ -398,11 +415,12 @@ namespace Wellanor.Mobile.Droid.Medias
                 System.IO.File.Delete(GetTempFilename());
 
                 // Bytes are read before the file is deleted, so decoding works from memory. If
-                // decoding fails the task also stays pending.
+                // decoding fails the result is null.
                 Bitmap bitmap = BitmapFactory.DecodeByteArray(bitmapData, 0, bitmapData.Length);
 
                 if (bitmap == null)
                 {
+                    taskPictureTask.SetResult(null);
                     return;
                 }
                 // Scaling runs before stamping, so the text keeps a fixed 22 px size whatever the
@@ -411,8 +429,7 @@ namespace Wellanor.Mobile.Droid.Medias
 
                 if (!string.IsNullOrEmpty(documentType))
                 {
-                    // The document type is added only when one was set; documentType is not reset
-                    // by TakePicture, so an earlier value can carry over.
+                    // The document type is added only when one was set; TakePicture resets it.
                     bitmap = AddTextToBitmap(bitmap, $"{DateTime.Now.ToString()} - {reference.ToString()} - {documentType}", 1, 30, 22, 0, 0);
                 }
                 else
@@ -572,8 +589,8 @@ namespace Wellanor.Mobile.Droid.Medias
 
         /// <summary>
         /// Completes only through request code 2, which reads the thumbnail from the "data" extra,
-        /// so the result is small and unstamped. GetLaunchIntentForPackage returns null if the
-        /// package is absent, and SetAction then throws.
+        /// so the result is small and unstamped. Returns null when that camera package is not
+        /// installed.
         /// </summary>
         public async Task<Media> TakePictureWithBrandAndroidTest(string reference, int width, int height, string documentType)
         {
@@ -589,9 +606,14 @@ namespace Wellanor.Mobile.Droid.Medias
 
                 this.width = width;
                 this.height = height;
+                lineNo = "";
 
                 taskPictureTask = new TaskCompletionSource<Media>();
                 var intent = Application.Context.PackageManager.GetLaunchIntentForPackage("com.horner.eazybreezycamera");
+                if (intent == null)
+                {
+                    return null;
+                }
                 intent.SetAction(MediaStore.ActionImageCapture);
 
                 intent.SetFlags(0);
@@ -618,6 +640,7 @@ namespace Wellanor.Mobile.Droid.Medias
 
                 this.width = width;
                 this.height = height;
+                lineNo = "";
 
                 var intent = new Intent(MediaStore.ActionImageCapture);
                 var intentQR_Test = new Intent();
@@ -651,6 +674,10 @@ namespace Wellanor.Mobile.Droid.Medias
 
                 if (Build.VERSION.SdkInt == BuildVersionCodes.Q) // QUICK-FIX ohne Camera2-API
                 {
+                    ContentValues values = new ContentValues();
+                    values.Put(MediaStore.Images.Media.InterfaceConsts.MimeType, "image/jpeg");
+                    imageUri = activity.ContentResolver.Insert(MediaStore.Images.Media.ExternalContentUri, values);
+                    intent.PutExtra(MediaStore.ExtraOutput, imageUri);
                     activity.StartActivity(intent, 1312, OnActivityResult);
                 }
                 else
