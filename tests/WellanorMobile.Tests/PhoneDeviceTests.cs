@@ -194,7 +194,7 @@ namespace WellanorMobile.Tests
                     Host.Deliver(Result.Ok, LockAnswer("{\"SLId\":\"9\",\"BatteryLowDetected\":\"true\",\"Exception\":\"Schloss: \\\"{offen}\\\"\",\"Status\":\"x\"}"));
                     Assert.True(Host.WaitFor(() => Host.TopDialog != null));
                     Assert.Contains("[dialog] Warnung: Battriekapazität schwach! [OK]", Host.Screen());
-                    Assert.True(Host.WaitFor(() => Since(mark2).Contains("[js] SecLockReceived('Exception','9','   Schloss     offen    , Status   x  ')")));
+                    Assert.True(Host.WaitFor(() => Since(mark2).Contains("[js] SecLockReceived('Exception','9','Schloss    offen  ')")));
                     Launcher.Command("press OK");
 
                     int before = Mark();
@@ -258,6 +258,7 @@ namespace WellanorMobile.Tests
         [Fact]
         public void NavigationAndPhoneRequestsStartTheOutsideApps()
         {
+            Host.Contacts.Add(new Contact { Name = "Ich", Number = "0170 1" });
             Host.Contacts.Add(new Contact { Name = "Max Muster", Number = "0171 555" });
             try
             {
@@ -300,6 +301,8 @@ namespace WellanorMobile.Tests
                     Assert.EndsWith("_plan", file);
                     using (var saved = Android.Graphics.BitmapFactory.DecodeByteArray(File.ReadAllBytes(file), 0, (int)new FileInfo(file).Length))
                         Assert.Equal((3, 2), (saved.Width, saved.Height));
+                    Notify("#action|goto#redirecturl|info.html", "[page] Info (http://mobility/info.html)");
+                    Assert.Contains("<div id=\"phoneNumberId\">0170 1</div>", Browser.View.Html);
                 }, "com.waze:" + Intent.ActionView, "com.sygic.aura:" + Intent.ActionView, "com.google.android.apps.maps:" + Intent.ActionView);
             }
             finally

@@ -257,7 +257,7 @@ namespace Wellanor.Mobile.Droid.SecLock
 
                         // Each launch for one of these command strings gets a new TransactionId,
                         // so two launches never share one.
-                        if (command.Equals("Pickup") || command.Equals("Submission")
+                        if (command.Equals("Pickup") || command.Equals("Submit")
                            || command.Equals("CorrectPickup") || command.Equals("CorrectSubmission"))
                         {
                             launchIntent.PutExtra("TransactionId", Guid.NewGuid().ToString());

@@ -177,7 +177,8 @@ namespace Wellanor.Mobile.Droid.Utils
 
             secLockData.Data = data;
 
-            // Whatever follows the first "Exception" text is stored as the exception.
+            // Whatever follows the first "Exception" text is stored as the exception; the value of
+            // a quoted Exception key replaces it when one can be read.
             var s = input.Split(new string[] { "Exception" }, StringSplitOptions.None);
             if (s != null && s.Length > 1)
                 secLockData.Exception = s[1];
@@ -231,7 +232,9 @@ namespace Wellanor.Mobile.Droid.Utils
                             secLockData.ProtectionClass = GetSecLockResultByParameter(input, value);
                             break;
                         case "Exception":
-                            secLockData.ProtectionClass = GetSecLockResultByParameter(input, value);
+                            string exception = GetSecLockResultByParameter(input, value);
+                            if (exception != "")
+                                secLockData.Exception = exception;
                             break;
     
                     }
@@ -401,12 +404,12 @@ namespace Wellanor.Mobile.Droid.Utils
         }
 
         /// <summary>
-        /// The result depends on the device's date and time format, which may contain characters
-        /// such as slashes.
+        /// Date and time are written as digits whatever the device's formats, e.g.
+        /// 20240131_0945_name.png.
         /// </summary>
         public static string GenerateFileNameForImage(string filename, string extension)
         {
-            var guid = System.DateTime.Now.ToShortDateString() + "_" + System.DateTime.Now.ToShortTimeString();
+            var guid = System.DateTime.Now.ToString("yyyyMMdd") + "_" + System.DateTime.Now.ToString("HHmm");
             return guid + "_" + filename + extension;
         }
 
@@ -418,7 +421,8 @@ namespace Wellanor.Mobile.Droid.Utils
         }
 
         /// <summary>
-        /// Scans every phone contact and returns the last non-empty number found.
+        /// Scans every phone contact and returns the last non-empty number of the one whose name
+        /// is contactId.
         /// </summary>
         public static string GetPhoneNumberByContact(Context c, string contactId)
         {
@@ -433,7 +437,7 @@ namespace Wellanor.Mobile.Droid.Utils
                         {
                             string name = cursorPhone.GetString(cursorPhone.GetColumnIndex(ContactsContract.CommonDataKinds.Phone.InterfaceConsts.DisplayName));
                             string pno = cursorPhone.GetString(cursorPhone.GetColumnIndex(ContactsContract.CommonDataKinds.Phone.InterfaceConsts.Data1));
-                            if (!string.IsNullOrEmpty(pno))
+                            if (!string.IsNullOrEmpty(pno) && name == contactId)
                             {
                                 phoneNumber = pno;
                             }
@@ -481,7 +485,7 @@ namespace Wellanor.Mobile.Droid.Utils
                     contentValues.Put(MediaStore.MediaColumns.MimeType, "image/png");
                     contentValues.Put(MediaStore.MediaColumns.RelativePath, Android.OS.Environment.DirectoryPictures + Java.IO.File.Separator + "TestFolder");
                     var imageUri = resolver.Insert(MediaStore.Images.Media.ExternalContentUri, contentValues);
-                    var outputStream = resolver.OpenOutputStream(imageUri);
+                    using var outputStream = resolver.OpenOutputStream(imageUri);
                     var optTest = new BitmapFactory.Options
                     {
                         InJustDecodeBounds = true

@@ -209,8 +209,8 @@ namespace Wellanor.Jedi.Mobile.Droid.NFC
 
         /// <summary>
         /// Launches the NFC app with request code 10 and suspends until OnActivityResult completes
-        /// nfcTask. state is not passed on, so REFRESH_LICENSE would always throw in
-        /// GetCompressedJsonData.
+        /// nfcTask; without the NFC app the answer is empty. state is not passed on, so
+        /// REFRESH_LICENSE would always throw in GetCompressedJsonData.
         /// </summary>
         async Task<string> StartNFCApp(
             SecLockEventArgs secLockEventArgs,
@@ -224,9 +224,13 @@ namespace Wellanor.Jedi.Mobile.Droid.NFC
         {
             string response = "";
 
-            // Returns null when that package is not installed, and PutExtra then throws
-            // NullReferenceException.
+            // Null when that package is not installed; then nothing is started and the answer is
+            // empty, as after a cancel.
             Intent intent = Application.Context.PackageManager.GetLaunchIntentForPackage("eu.fmtec.nfc");
+            if (intent == null)
+            {
+                return response;
+            }
 
             // The NFC app gets the caller's package name along with the command's resource id.
             intent.PutExtra("CallerAppPackageName", CurrentActivity.Application.PackageName);
@@ -297,7 +301,8 @@ namespace Wellanor.Jedi.Mobile.Droid.NFC
         }
         /// <summary>
         /// Any result that is not Canceled counts as success, and then only request codes 10 and 11
-        /// read the extras. The result string is taken from the last extra in the bundle.
+        /// read the extras. The result string is taken from the last extra in the bundle other
+        /// than "Exception".
         /// </summary>
         protected void OnActivityResult(int requestCode, Android.App.Result resultCode, Intent data)
         {
@@ -355,11 +360,11 @@ namespace Wellanor.Jedi.Mobile.Droid.NFC
                                 {
                                     var valueexc = extras.Get(key);
                                     exception = valueexc.ToString();
-
+                                    continue;
                                 }
 
-                                // Every extra, "Exception" included, overwrites result, so the
-                                // value of the last key read wins.
+                                // Every other extra overwrites result, so the value of the last
+                                // such key read wins.
                                 string extkey = key;
                                 var value = extras.Get(extkey);
                                 result = value.ToString();
