@@ -99,6 +99,26 @@ namespace WellanorMobile.Tests
                 CloseDialogs();
                 Assert.Contains("[js] SetMessageReceived()\n[dialog] Hinweis: Neue Daten erhalten [Startseite]", ReceiveOrder(user, "offen"));
 
+                var config = Launcher.App.Mobility.Configuration;
+                string name = config.Name;
+                config.Name = "Hofliste";
+                try
+                {
+                    int rung = Mark();
+                    foreach (var status in new[] { "neu", "offen" })
+                    {
+                        SendDriver(user, "order", $"<order><text>Tour 12</text><status>{status}</status></order>");
+                        Notify("#action|data#func|receive");
+                        Printed(rung, "[sound] ring (looping)");
+                    }
+                    Printed(rung, "[sound] ring stopped\n[sound] ring (looping)");
+                }
+                finally
+                {
+                    config.Name = name;
+                    CloseDialogs();
+                }
+
                 Host.Network = "none";
                 int mark = Mark();
                 Notify("#action|data#func|submit#formorder~%2Forder%2Fstatus|erledigt#redirecturl|alert('gespeichert')");

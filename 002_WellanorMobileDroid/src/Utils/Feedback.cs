@@ -10,24 +10,30 @@ namespace Wellanor.Mobile.Droid.Utils
     /// </summary>
     public static class Feedback
     {
+        static MediaPlayer ringPlayer;
+
         public static void Beep()
         {
             // Returns without sound when the player cannot be created.
-            MediaPlayer mediaPlayer = MediaPlayer.Create(App.Current.CurrentActivity, 2131492865);
+            MediaPlayer mediaPlayer = MediaPlayer.Create(App.Current.CurrentActivity, Resource.Raw.beep);
             if (mediaPlayer != null)
             {
+                mediaPlayer.Completion += (sender, e) => mediaPlayer.Release();
                 mediaPlayer.Start();
             }
         }
 
         /// <summary>
-        /// Loops until the player is stopped; this method keeps no reference to it.
+        /// Loops until the next ring, which stops and releases it.
         /// </summary>
         public static void Ring()
         {
-            MediaPlayer mediaPlayer = MediaPlayer.Create(App.Current.CurrentActivity, 2131492864);
+            MediaPlayer mediaPlayer = MediaPlayer.Create(App.Current.CurrentActivity, Resource.Raw.ring);
             if (mediaPlayer != null)
             {
+                ringPlayer?.Stop();
+                ringPlayer?.Release();
+                ringPlayer = mediaPlayer;
                 mediaPlayer.Looping = true;
                 mediaPlayer.Start();
             }
