@@ -8,20 +8,28 @@ namespace Wellanor.Mobile.Droid.Action
 {
     public class DownloadFileFromUrl : AsyncTask<string, string, string>
     {
+        /// <summary>
+        /// Downloads into the Download folder and returns the file's path, or null when the
+        /// download failed.
+        /// </summary>
         protected override string RunInBackground(params string[] @params)
         {
             int count;
-            WebClient webClient = new WebClient();
+            using WebClient webClient = new WebClient();
             URL url = new URL(@params[0]);
+            string path = System.IO.Path.Combine(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath, "Test.apk");
+            InputStream input = null;
+            OutputStream output = null;
             try
             {
 
                 URLConnection connection = url.OpenConnection();
                 connection.Connect();
                 int length = connection.ContentLength;
-                InputStream input = new BufferedInputStream(url.OpenStream(), 8192);
+                // Reads through the connection opened above, so closing the input releases it.
+                input = new BufferedInputStream(connection.InputStream, 8192);
 
-                OutputStream output = new FileOutputStream(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop) + "\\test");
+                output = new FileOutputStream(path);
 
                 byte[] data = new byte[1024];
 
@@ -31,23 +39,31 @@ namespace Wellanor.Mobile.Droid.Action
                 {
                     total += count;
 
-                    PublishProgress("" + (int)((total * 100) / length));
+                    // Without a known length (-1 or 0) no progress is published.
+                    if (length > 0)
+                        PublishProgress("" + (int)((total * 100) / length));
 
                     output.Write(data, 0, count);
                 }
 
                 output.Flush();
 
-                output.Close();
-
-                input.Close();
+                return path;
             }
             catch (Exception e) {
             }
+            finally
+            {
+                output?.Close();
+
+                input?.Close();
+            }
+            // Only after a failed download above: the web client tries once more, into the same file.
             try
             {
-                webClient.DownloadFileAsync(new Uri(url.ToString()), System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop) + "\\test\\Test.apk");
+                webClient.DownloadFile(new Uri(url.ToString()), path);
                 bool is_b = webClient.IsBusy;
+                return path;
             }
             catch (Exception e)
             {
