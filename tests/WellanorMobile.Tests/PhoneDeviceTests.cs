@@ -14,6 +14,7 @@ using Wellanor.Jedi.Mobile.Droid.NFC;
 using Wellanor.Mobile.Droid.Activities;
 using Wellanor.Mobile.Droid.Barcodes;
 using Wellanor.Mobile.Model;
+using Wellanor.Mobile.UI.Medias;
 using Wellanor.Mobile.UI.SecLock;
 using Xunit;
 using static WellanorMobile.Tests.PhoneFixture;
@@ -193,7 +194,7 @@ namespace WellanorMobile.Tests
                     Host.Deliver(Result.Ok, LockAnswer("{\"SLId\":\"9\",\"BatteryLowDetected\":\"true\",\"Exception\":\"Schloss: \\\"{offen}\\\"\",\"Status\":\"x\"}"));
                     Assert.True(Host.WaitFor(() => Host.TopDialog != null));
                     Assert.Contains("[dialog] Warnung: Battriekapazität schwach! [OK]", Host.Screen());
-                    Assert.True(Host.WaitFor(() => Since(mark2).Contains("[js] SecLockReceived('Exception','9','   Schloss     offen    , Status   x  ')")));
+                    Assert.True(Host.WaitFor(() => Since(mark2).Contains("[js] SecLockReceived('Exception','9','Schloss    offen  ')")));
                     Launcher.Command("press OK");
 
                     int before = Mark();
@@ -246,12 +247,18 @@ namespace WellanorMobile.Tests
                 Host.Settle();
                 Assert.Equal("[intent] android.intent.action.DIAL data=tel:0123456789\n[js] $('#popupComments').popup('open');\n[js] $('#startSowanaBtn').click();\n"
                     + "[js] $('#comments').append(\"Ware \\\"beschädigt\\\"\");", string.Join("\n", Since(mark).Split('\n').Where(l => !l.Contains("RECOGNIZE_SPEECH"))));
+
+                var speech = Launcher.App.Container.Resolve<IMediaManager>().SpeechControl();
+                Assert.True(Host.WaitFor(() => Host.Pending != null));
+                Host.Deliver(Result.Ok, new Intent().PutStringArrayListExtra(Android.Speech.RecognizerIntent.ExtraResults, new[] { "hallo" }));
+                Assert.True(speech.Wait(5000));
             });
         }
 
         [Fact]
         public void NavigationAndPhoneRequestsStartTheOutsideApps()
         {
+            Host.Contacts.Add(new Contact { Name = "Ich", Number = "0170 1" });
             Host.Contacts.Add(new Contact { Name = "Max Muster", Number = "0171 555" });
             try
             {
@@ -294,6 +301,8 @@ namespace WellanorMobile.Tests
                     Assert.EndsWith("_plan", file);
                     using (var saved = Android.Graphics.BitmapFactory.DecodeByteArray(File.ReadAllBytes(file), 0, (int)new FileInfo(file).Length))
                         Assert.Equal((3, 2), (saved.Width, saved.Height));
+                    Notify("#action|goto#redirecturl|info.html", "[page] Info (http://mobility/info.html)");
+                    Assert.Contains("<div id=\"phoneNumberId\">0170 1</div>", Browser.View.Html);
                 }, "com.waze:" + Intent.ActionView, "com.sygic.aura:" + Intent.ActionView, "com.google.android.apps.maps:" + Intent.ActionView);
             }
             finally
