@@ -121,7 +121,7 @@ namespace WellanorMobile.Tests
                     "disableBackBtn#disabled|yes", "savelogdata#type|Device#logfile|x", "checkifnfc", "phoneId", "trafficstats" })
                     Browser.View.CallInterface("Xamarin", "Notify", "#action|data#func|" + command);
                 Printed(mark, "[js] document.getElementById('deviceId').textContent = 'Geräte-ID: 0123456789abcdef';");
-                Printed(mark, "[js] var changes=tourdata.createToursChange('deviceid', 0123456789abcdef);mob.data.submit(changes);");
+                Printed(mark, "[js] var changes=tourdata.createToursChange('deviceid', '0123456789abcdef');mob.data.submit(changes);");
                 Printed(mark, "[js] document.getElementById('resolution').innerHTML = 'Höhe: 1280 Breite: 720';");
                 Printed(mark, "[sound] beep\n[js] BarcodeReceived('4711');");
                 Host.Settle();

@@ -132,6 +132,7 @@ namespace WellanorMobile.Tests
                 try { Take("pcitureQuality" + Size + "#quality|10", "ok image=" + photo); }
                 finally { manager.DEFAULT_QUALITY = 90; }
                 Launcher.Command("notify #action|camera#func|transferPicture#blob|data:image/jpeg;base64," + Convert.ToBase64String(File.ReadAllBytes(photo)));
+                Assert.True(Launcher.App.Container.Resolve<Wellanor.Mobile.UI.Action.IActionHandler>().OnTransferPicture("").Wait(5000));
             });
 
             Assert.Contains("output=file://" + Path.Combine(Host.DataDirectory, "sdcard", "Pictures", "Image_"), brand);
@@ -158,13 +159,18 @@ namespace WellanorMobile.Tests
             string ocr = null, dialog = null, taken = null;
             Run(() =>
             {
+                int start = Host.Log.Count;
                 ocr = Take("ocr", "ok image=" + word);
+                Assert.True(Host.WaitFor(() => (ocr = Since(start)).Contains("getElementById('image')")));
                 string blob = Regex.Match(ocr, "getElementById\\('image'\\).src ='([^']+)'").Groups[1].Value;
                 Launcher.Command("notify #action|camera#func|execOcr#picBlob|" + blob);
                 Assert.True(Host.WaitFor(() => (dialog = Host.Screen()).Contains("Code erkannt")));
                 int mark = Host.Log.Count;
                 Launcher.Command("press Übernehmen");
                 taken = Since(mark);
+                Browser.View.CallInterface("Xamarin", "Notify", "#action|camera#func|execOcr#picBlob|data:image/jpeg;base64,AAAA");
+                Assert.True(Host.WaitFor(() => Host.Screen().Contains("[dialog] : Code erkannt:  [")));
+                Launcher.Command("press Wiederholen");
             });
 
             using (var picture = Picture(ocr, @"getElementById\('image'\).src ='data:image/jpeg;"))

@@ -139,6 +139,10 @@ namespace WellanorMobile.Tests
                 mark = Mark();
                 Launcher.Command("answer ok Tag=04A1B2");
                 Assert.True(Host.WaitFor(() => Since(mark).Contains("[js] alert('04A1B2')")));
+                Launcher.Command("notify #action|barcode#func|readgeneralnfc");
+                mark = Mark();
+                Launcher.Command("answer cancel");
+                Assert.True(Host.WaitFor(() => Since(mark).Contains("[js] alert('')")));
             }, "com.wellanor.nfc");
         }
 

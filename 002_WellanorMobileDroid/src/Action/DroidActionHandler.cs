@@ -372,8 +372,8 @@ namespace Wellanor.Mobile.Droid.Action
                     return;
                 }
 
-                View.EvaluateJavascript("var changes=tourdata.createToursChange('deviceid', " + id +
-                                        ");mob.data.submit(changes);", null);
+                View.EvaluateJavascript("var changes=tourdata.createToursChange('deviceid', '" + JsString(id) +
+                                        "');mob.data.submit(changes);", null);
             });
 
             return Task.CompletedTask;
@@ -461,6 +461,10 @@ namespace Wellanor.Mobile.Droid.Action
             {
                 src.SetResult(blob);
             }
+            else
+            {
+                src.SetResult("");
+            }
 
             return src.Task;
         }
@@ -477,7 +481,7 @@ namespace Wellanor.Mobile.Droid.Action
                 {
                     string fileSave = "";
                     if (!string.IsNullOrEmpty(filename))
-                        fileSave = DateTime.Now.ToShortDateString() + "_" + DateTime.Now.ToShortTimeString() + "_" +
+                        fileSave = (DateTime.Now.ToShortDateString() + "_" + DateTime.Now.ToShortTimeString()).Replace('/', '-').Replace(':', '-') + "_" +
                                    filename;
 
                     if ((int)Build.VERSION.SdkInt > 28)
@@ -502,6 +506,7 @@ namespace Wellanor.Mobile.Droid.Action
                         }
                         catch (Exception e)
                         {
+                            result.SetResult(false);
                             return result.Task;
                         }
 
@@ -642,6 +647,10 @@ namespace Wellanor.Mobile.Droid.Action
                 }
 
                 ocrResult.SetResult(temp);
+            }
+            else
+            {
+                ocrResult.SetResult("");
             }
 
             App.Current.CurrentActivity.RunOnUiThread(() =>
@@ -916,7 +925,7 @@ namespace Wellanor.Mobile.Droid.Action
             String result = "";
             if (requestCode == 11 || requestCode == 10)
             {
-                Bundle returnedbundle = data.Extras;
+                Bundle returnedbundle = data?.Extras;
                 if (returnedbundle != null)
                 {
                     foreach (String key in returnedbundle.KeySet())
@@ -928,7 +937,7 @@ namespace Wellanor.Mobile.Droid.Action
                 }
             }
 
-            nfcTestTask.SetResult(result);
+            (requestCode == 10 ? generalNFCTestTask : nfcTestTask).SetResult(result);
         }
 
         public Task<string> NFCResult(string result)
@@ -966,7 +975,7 @@ namespace Wellanor.Mobile.Droid.Action
                     {
 
                         i = manager.GetLaunchIntentForPackage(app.ActivityInfo.TaskAffinity);
-                        generalNFCTestTask = nfcTestTask = new TaskCompletionSource<string>();
+                        generalNFCTestTask = new TaskCompletionSource<string>();
                         activity.StartActivity(i, 10, OnActivityResult);
 
                         string nfcTest = await generalNFCTestTask.Task;
@@ -1010,7 +1019,7 @@ namespace Wellanor.Mobile.Droid.Action
                     wl = pm.NewWakeLock(WakeLockFlags.Full, "MyWakeLock");
                     wl.Acquire();
                 }
-                else
+                else if (!wl.IsHeld)
                 {
                     wl.Acquire();
                 }
@@ -1050,7 +1059,7 @@ namespace Wellanor.Mobile.Droid.Action
 
         public Task ShowPushMessage(string message, bool toastLength)
         {
-            Toast.MakeText(Application.Context, message, ToastLength.Long).Show();
+            Toast.MakeText(Application.Context, message, toastLength ? ToastLength.Long : ToastLength.Short).Show();
 
 
             return Task.CompletedTask;
