@@ -84,6 +84,7 @@ namespace Java.Util
         Locale(string tag) { this.tag = tag; }
         public static Locale Default => new Locale(System.Globalization.CultureInfo.CurrentCulture.Name.Replace('-', '_'));
         public override string ToString() => tag;
+        public string ToLanguageTag() => tag.Length == 0 ? "und" : tag.Replace('_', '-');
     }
 
     public static class Collections

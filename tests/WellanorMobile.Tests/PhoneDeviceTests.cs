@@ -214,8 +214,8 @@ namespace WellanorMobile.Tests
         }
 
         /// <summary>
-        /// Answers the current browser's recognizer with the words; the media manager's and those of
-        /// earlier browsers (each stays subscribed) are cancelled.
+        /// Answers the current browser's recognizer with the words; the media manager's is cancelled.
+        /// Only the current browser listens: one prompt asks to speak.
         /// </summary>
         static void Speak(string words)
         {
@@ -224,6 +224,7 @@ namespace WellanorMobile.Tests
             browser.View.CallInterface("Xamarin", "Notify", "#action|camera#func|speech");
             Assert.True(Host.WaitFor(() => Since(mark).Contains("PROMPT=Speak now") && Since(mark).Contains("PROMPT=Bitte sprechen")));
             Host.Settle();
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(Since(mark), "PROMPT=Bitte sprechen"));
             while (Host.Pending != null)
             {
                 bool current = Host.Pending.RequestCode == 10 && Host.Pending.Requester == browser;
@@ -235,6 +236,8 @@ namespace WellanorMobile.Tests
         [Fact]
         public void SpokenCommandsOpenPagesDialAndFillTheComment()
         {
+            phone.Login(phone.Server.AddDriver());
+            phone.Logout();
             LoggedIn(() =>
             {
                 foreach (var (words, page) in new[] { ("Info", "info.html"), ("protokoll", "log.html"), ("startseite", "start.html") })

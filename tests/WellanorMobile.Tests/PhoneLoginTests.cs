@@ -110,6 +110,9 @@ namespace WellanorMobile.Tests
         {
             var apk = new byte[4096];
             new Random(5).NextBytes(apk);
+            var asked = new System.Threading.ManualResetEventSlim();
+            var go = new System.Threading.ManualResetEventSlim();
+            bool kept = false;
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             string url = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
@@ -123,6 +126,8 @@ namespace WellanorMobile.Tests
                     while (true)
                     {
                         var request = await files.GetContextAsync();
+                        asked.Set();
+                        kept |= !go.Wait(5000);
                         request.Response.OutputStream.Write(apk);
                         request.Response.Close();
                     }
@@ -131,7 +136,10 @@ namespace WellanorMobile.Tests
                 {
                     int mark = Mark();
                     Enter(server.AddDriver());
+                    Assert.True(asked.Wait(15000));
+                    go.Set();
                     Assert.True(Host.WaitFor(() => Host.Top is ShowNote && Host.TopDialog != null));
+                    Assert.False(kept, "the login screen did not answer while the update downloaded");
                     Assert.Contains("[dialog] progress: => wellanor-1.1.0.apk...", Since(mark));
                     string file = Path.Combine(Host.DataDirectory, "sdcard", "Download", "mobilityUpdate.apk");
                     Assert.Equal(apk, File.ReadAllBytes(file));
@@ -149,6 +157,35 @@ namespace WellanorMobile.Tests
                     Assert.DoesNotContain("[dialog]", Launcher.Command("press OK"));
                     Assert.IsType<LoginActivity>(Host.Top);
                 }
+            }
+        }
+
+        [Fact]
+        public void BackgroundLocationIsAskedForOnItsOwnFromApi29On()
+        {
+            int sdk = Host.SdkLevel;
+            Host.DeniedPermissions.Add(Manifest.Permission.AccessBackgroundLocation);
+            Host.DeniedPermissions.Add(Manifest.Permission.Camera);
+            try
+            {
+                int mark = Mark();
+                phone.Login(phone.Server.AddDriver());
+                phone.Logout();
+                Assert.Contains("[permission] CAMERA denied", Since(mark));
+                Assert.DoesNotContain("BACKGROUND", Since(mark));
+
+                Host.SdkLevel = 29;
+                Host.DeniedPermissions.Remove(Manifest.Permission.Camera);
+                mark = Mark();
+                phone.Login(phone.Server.AddDriver());
+                Assert.Contains("[permission] ACCESS_BACKGROUND_LOCATION denied", Since(mark));
+            }
+            finally
+            {
+                Host.SdkLevel = sdk;
+                Host.DeniedPermissions.Remove(Manifest.Permission.AccessBackgroundLocation);
+                Host.DeniedPermissions.Remove(Manifest.Permission.Camera);
+                if (Host.Top is BrowserActivity) phone.Logout();
             }
         }
 

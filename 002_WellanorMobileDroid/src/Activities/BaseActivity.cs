@@ -95,7 +95,7 @@ namespace Wellanor.Mobile.Droid.Activities
             var permissionsToRequest = Droid.App.NEEDED_PERMISSIONS.Where(permission => ContextCompat.CheckSelfPermission(Android.App.Application.Context, permission) != Android.Content.PM.Permission.Granted).ToList();
 
             // Ask for each permission separately for newer API levels
-            permissionsToRequest.Remove(Android.Manifest.Permission.AccessBackgroundLocation);
+            permissionsToRequest.RemoveAll(permission => permission == Android.Manifest.Permission.AccessBackgroundLocation);
 
             if (permissionsToRequest.Any())
             {
@@ -145,9 +145,9 @@ namespace Wellanor.Mobile.Droid.Activities
 
         private void RequestBackgroundLocationPermission()
         {
-            // The separate background location request is made only on API 30 and up; on API 29 it
-            // is left out of both requests.
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 30 && ContextCompat.CheckSelfPermission(Android.App.Application.Context, Android.Manifest.Permission.AccessBackgroundLocation) != Android.Content.PM.Permission.Granted)
+            // The separate background location request is made on API 29 and up, where the
+            // permission exists.
+            if ((int)Android.OS.Build.VERSION.SdkInt >= 29 && ContextCompat.CheckSelfPermission(Android.App.Application.Context, Android.Manifest.Permission.AccessBackgroundLocation) != Android.Content.PM.Permission.Granted)
             {
                 ActivityCompat.RequestPermissions(this, new string[] { Android.Manifest.Permission.AccessBackgroundLocation }, RequestIdBackgroundLocation);
             }

@@ -57,8 +57,8 @@ namespace Wellanor.Mobile.Droid.Activities
             View.SetWebViewClient(ViewClient);
             View.SetWebChromeClient(new Web.DroidWebChromeClient());
 
-            // These handlers are added on every OnCreate and never removed in this class, so a
-            // recreated activity subscribes again.
+            // These handlers are added on every OnCreate and removed in OnDestroy, so only the
+            // living activity is subscribed.
             Droid.App.Current.Mobility.OnDataReceived += Data_OnDataReceived;
             Droid.App.Current.Mobility.FreetextReceived += Instance_FreetextReceived;
             Droid.App.Current.Mobility.SpeechRecognition += SpeechRecognition;
@@ -108,6 +108,16 @@ namespace Wellanor.Mobile.Droid.Activities
         }
 
         public Web.DroidWebViewClient ViewClient { get; private set; }
+
+        protected override void OnDestroy()
+        {
+            Droid.App.Current.Mobility.OnDataReceived -= Data_OnDataReceived;
+            Droid.App.Current.Mobility.FreetextReceived -= Instance_FreetextReceived;
+            Droid.App.Current.Mobility.SpeechRecognition -= SpeechRecognition;
+            Droid.App.Current.Mobility.OperationStarted -= Instance_OperationStarted;
+            Droid.App.Current.Mobility.OperationCompleted -= Instance_OperationCompleted;
+            base.OnDestroy();
+        }
 
         protected override void OnPause()
         {
@@ -178,7 +188,7 @@ namespace Wellanor.Mobile.Droid.Activities
                     // least 15 seconds.
                     browserIntent.PutExtra(Android.Speech.RecognizerIntent.ExtraSpeechInputMinimumLengthMillis, 15000);
                     browserIntent.PutExtra(Android.Speech.RecognizerIntent.ExtraMaxResults, 1);
-                    browserIntent.PutExtra(Android.Speech.RecognizerIntent.ExtraLanguage, Locale.Default);
+                    browserIntent.PutExtra(Android.Speech.RecognizerIntent.ExtraLanguage, Locale.Default.ToLanguageTag());
                     // Request code 10 marks the speech result handled in OnActivityResult.
                     StartActivityForResult(browserIntent, 10);
                 }
@@ -363,7 +373,7 @@ namespace Wellanor.Mobile.Droid.Activities
 
             // On these two pages back is ignored; elsewhere back only moves within web history and
             // never closes the activity.
-            if (webview.Title.Equals("Tourliste") || webview.Title.Equals("Zahlzeiten"))
+            if ("Tourliste".Equals(webview.Title) || "Zahlzeiten".Equals(webview.Title))
             {
                 return;
             }

@@ -362,7 +362,7 @@ namespace Wellanor.Mobile.Droid.Activities
             StartActivity(updateIntent);
         }
 
-        private Task DownloadUpdate(CheckUpdateResponse res)
+        private async Task DownloadUpdate(CheckUpdateResponse res)
         {
             // Versionsabfrage
             var installedVersion = PackageManager.GetPackageInfo(PackageName, (Android.Content.PM.PackageInfoFlags)0).VersionName;
@@ -436,7 +436,7 @@ namespace Wellanor.Mobile.Droid.Activities
 
             try
             {
-                htmlDownloader.DownloadFile(address, apkFilePath);
+                await htmlDownloader.DownloadFileTaskAsync(address, apkFilePath);
                 update = UpdateEnum.UPDATE;
             }
             catch (Exception)
@@ -448,7 +448,6 @@ namespace Wellanor.Mobile.Droid.Activities
             {
                 update = UpdateEnum.DOWNGRADE;
             }
-            return Task.CompletedTask;
         }
 
         public void InstallPackage(Context context, Java.IO.InputStream input, string packageName, string path)
