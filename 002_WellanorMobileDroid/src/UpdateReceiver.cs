@@ -5,7 +5,8 @@ using Wellanor.Mobile.Droid.Activities;
 
 namespace Wellanor.Mobile.Droid
 {
-    [IntentFilter(new [] { "android.intent.action.PACKAGE_REPLACED", Android.Content.Intent.ActionMain})]
+    [Android.Content.BroadcastReceiver(Enabled = true, Exported = true)]
+    [IntentFilter(new [] { "android.intent.action.PACKAGE_REPLACED", Android.Content.Intent.ActionMain}, DataScheme = "package")]
     public class UpdateReceiver : Android.Content.BroadcastReceiver
     {
         public override void OnReceive(Android.Content.Context context, Android.Content.Intent intent)

@@ -250,6 +250,12 @@ namespace WellanorMobile.Tests
                 Assert.True(Host.WaitFor(() => Host.TopDialog != null));
                 Assert.Contains("Die Offline-Anmeldung ist ungültig", Launcher.Command("screen"));
                 Launcher.Command("press OK");
+                Launcher.Command("type txvLoginNameHash wrong");
+                Launcher.Command("type txvLoginIDPass " + login.IdentificationPassword);
+                Host.Run(() => { var button = Host.Top.ContentView.Find("btnLogin"); button.PerformClick(); button.PerformClick(); });
+                Assert.True(Host.WaitFor(() => Host.Screen().Split("Offline-Anmeldung ist ungültig").Length == 3));
+                Launcher.Command("press OK");
+                Assert.DoesNotContain("[dialog]", Launcher.Command("press OK"));
 
                 string screen = phone.Login(login);
                 Assert.Contains("info_server: Testserver 1.0.0", screen);

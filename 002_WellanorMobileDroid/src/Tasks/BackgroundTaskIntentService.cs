@@ -71,7 +71,7 @@ namespace Wellanor.Mobile.Droid.Tasks
             }
             catch (Exception e)
             {
-                App.Current.Mobility.Log.Warn(string.Format("IntentService: Error running task {0}: {1}", task.GetType().ToString(), e?.Message), e);
+                App.Current.Mobility.Log.Warn(string.Format("IntentService: Error running task {0}: {1}", task?.GetType().ToString(), e?.Message), e);
             }
             finally
             {

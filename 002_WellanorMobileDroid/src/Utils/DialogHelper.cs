@@ -10,8 +10,8 @@ namespace Wellanor.Mobile.Droid.Utils
     public static class DialogHelper
     {
         /// <summary>
-        /// Holds only the latest progress dialog; calling ShowProgress again replaces the reference
-        /// without closing the earlier one.
+        /// Holds only the latest progress dialog; calling ShowProgress again closes the earlier one
+        /// and replaces the reference.
         /// </summary>
         static ProgressDialog progress;
 
@@ -56,6 +56,7 @@ namespace Wellanor.Mobile.Droid.Utils
         {
             App.Current.CurrentActivity.RunOnUiThread(() =>
             {
+                progress?.Dismiss();
                 progress = new ProgressDialog(App.Current.CurrentActivity);
                 progress.SetProgressStyle(ProgressDialogStyle.Spinner);
                 progress.SetMessage(text);
@@ -82,9 +83,9 @@ namespace Wellanor.Mobile.Droid.Utils
             {
                 if (progress != null)
                 {
-                    // Hide keeps the dialog object, so a later UpdateProgress still updates the
-                    // hidden dialog.
-                    progress.Hide();
+                    // Dismiss keeps the dialog object, so a later UpdateProgress still updates the
+                    // closed dialog.
+                    progress.Dismiss();
                 }
             });
         }

@@ -73,8 +73,8 @@ namespace Wellanor.Mobile.Droid.Web
                 
                 if (mimeType.Equals("text/html") && !extension.EndsWith("htm"))
                 {
-                    CurrentMessageType = App.Current.Mobility.Configuration.GetMessageTypeByFilename(destination);
-                    if (CurrentMessageType == null)
+                    MessageType messageType = CurrentMessageType = App.Current.Mobility.Configuration.GetMessageTypeByFilename(destination);
+                    if (messageType == null)
                     {
                         return CreateResourceResponse(destination, mimeType);
                     }                  
@@ -101,7 +101,7 @@ namespace Wellanor.Mobile.Droid.Web
                     string json = null;
                     try
                     {
-                        json = App.Current.Mobility.GetJSON(CurrentMessageType).Result;
+                        json = App.Current.Mobility.GetJSON(messageType).Result;
                         json = json.Replace("<", " ");
                     }
                     catch (Exception)
@@ -109,7 +109,7 @@ namespace Wellanor.Mobile.Droid.Web
                         json = "{\"data\":{\"tours\":{\"tour\":{\"@id\":\"T00ERROR\",\"status\":\"BEENDET\",\"no\":\"T00ERROR\",\"description\":\"Fehler beim Einlesen der Tourdaten<br/>\",\"taskdate\":\"Fehler!\",\"vehicle_no\":\"\",\"empl_name\":\"\",\"comment\":null,\"start_km\":\"12345\",\"finish_km\":\"\",\"trans_code\":\"\",\"totals\":{\"total\":[{\"eq\":\"\",\"submission\":\"0\",\"clearance\":\"2\",\"pickup\":\"0\",\"exchange\":\"0\",\"load\":\"2\",\"unload\":\"2\"},{\"eq\":\"U5.0\",\"submission\":\"1\",\"clearance\":\"0\",\"pickup\":\"1\",\"exchange\":\"0\",\"load\":\"1\",\"unload\":\"1\"}]},\"orders\":{\"order\":[{\"@id\":\"A00-00000000\",\"seq\":\"0\",\"startingtime\":null,\"process\":\"SCAN\",\"status\":\"BEENDET\",\"no\":\"A00-00000000\",\"customer_name\":\"Musterkunde e.V.\",\"tasksite_name\":\"Musterheim\",\"tasksite_name2\":null,\"tasksite_addr\":\"Musterstraße 1, 12345 Musterstadt\",\"tasksite_postcode\":\"12345\",\"ordered_by\":null,\"desc\":\"1x Gestellung Umleerbehälter 5,0 cbm\",\"desc2\":\"Abfälle zur Vorbehandlung\",\"comment\":null,\"latitude\":\"50.000000\",\"longitude\":\"10.000000\",\"signature\":null,\"signature_text\":null,\"cancel_reason\":null,\"tm_comment\":null,\"tracking\":{\"submission\":{\"ids\":\"MS0\",\"add\":\"MS0\",\"remove\":null},\"pickup\":{\"ids\":null,\"add\":null,\"remove\":null,\"allowed\":null}}},{\"@id\":\"A00-00000000\",\"seq\":\"0\",\"startingtime\":null,\"process\":\"SCAN\",\"status\":\"ABGEBROCHEN\",\"no\":\"A00-00000000\",\"customer_name\":\"Musterkunde e.V.\",\"tasksite_name\":\"Musterheim\",\"tasksite_name2\":null,\"tasksite_addr\":\"Musterstraße 1, 12345 Musterstadt\",\"tasksite_postcode\":\"12345\",\"ordered_by\":null,\"desc\":\"1x Abholung Umleerbehälter 5,0 cbm\",\"desc2\":\"Abfälle zur Vorbehandlung\",\"comment\":null,\"latitude\":\"50.000000\",\"longitude\":\"10.000000\",\"signature\":null,\"signature_text\":null,\"cancel_reason\":null,\"tm_comment\":null,\"tracking\":{\"submission\":{\"ids\":null,\"add\":null,\"remove\":null},\"pickup\":{\"ids\":null,\"add\":null,\"remove\":null,\"allowed\":null}}},{\"@id\":\"A00-00000000\",\"seq\":\"8\",\"startingtime\":null,\"process\":\"SCAN\",\"status\":null,\"no\":\"A00-00000000\",\"customer_name\":\"Musterkunde e.V.\",\"tasksite_name\":\"Musterheim\",\"tasksite_name2\":null,\"tasksite_addr\":\"Musterstraße 1, 12345 Musterstadt\",\"tasksite_postcode\":\"12345\",\"ordered_by\":null,\"desc\":\"1x Leerung Iglu 2 cbm\",\"desc2\":\"Weißglas\",\"comment\":null,\"latitude\":\"50.000000\",\"longitude\":\"10.000000\",\"signature\":null,\"signature_text\":null,\"cancel_reason\":null,\"tm_comment\":null,\"tracking\":{\"submission\":{\"ids\":null,\"add\":null,\"remove\":null},\"pickup\":{\"ids\":null,\"add\":null,\"remove\":null,\"allowed\":null}}},{\"@id\":\"A00-00000000\",\"seq\":\"47\",\"startingtime\":null,\"process\":\"SCAN\",\"status\":null,\"no\":\"A00-00000000\",\"customer_name\":\"Musterkunde e.V.\",\"tasksite_name\":\"Musterheim\",\"tasksite_name2\":null,\"tasksite_addr\":\"Musterstraße 1, 12345 Musterstadt\",\"tasksite_postcode\":\"12345\",\"ordered_by\":null,\"desc\":\"1x Leerung Iglu 2 cbm\",\"desc2\":\"Braunglas\",\"comment\":null,\"latitude\":\"50.000000\",\"longitude\":\"10.000000\",\"signature\":null,\"signature_text\":null,\"cancel_reason\":null,\"tm_comment\":null,\"tracking\":{\"submission\":{\"ids\":null,\"add\":null,\"remove\":null},\"pickup\":{\"ids\":null,\"add\":null,\"remove\":null,\"allowed\":null}}}]}}},\"reasons\":{\"reason\":[{\"code\":\"BESCHAEDIGT\",\"heading\":\"Behälter beschädigt \",\"text\":\"Behälter beschädigt \"},{\"code\":\"FEHLBEFUELLUNG\",\"heading\":\"Offensichtl. Fehlbefüllung\",\"text\":\"Offensichtl. Fehlbefüllung\"},{\"code\":\"FEHLEND\",\"heading\":\"Behälter nicht bereitgestellt\",\"text\":\"Behälter nicht bereitgestellt\"},{\"code\":\"HINDERNIS\",\"heading\":\"Behälter nicht zugänglich \",\"text\":\"Behälter nicht zugänglich \"},{\"code\":\"UEBERLADUNG\",\"heading\":\"Behälter überladen\",\"text\":\"Behälter überladen\"},{\"code\":\"VERWEIGERUNG\",\"heading\":\"Kunde verweigert die Leerung \",\"text\":\"Kunde verweigert die Leerung \"}]},\"stat\":{\"user\":\"user01\",\"id\":\"10099\",\"timestamp\":\"2019-05-22T12:54:34.845832+02:00\"}}}";
                     }
 
-                    string target = HtmlComposer.InsertJsonData(html, json, CurrentMessageType.Name);
+                    string target = HtmlComposer.InsertJsonData(html, json, messageType.Name);
 
                     var stream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(target));
                     return new WebResourceResponse(mimeType, ENCODING_UTF8, stream);
@@ -214,7 +214,7 @@ namespace Wellanor.Mobile.Droid.Web
  </body>
 </html>";
                 
-                string target = HtmlComposer.InsertJsonData(htmlError, null, CurrentMessageType.Name);
+                string target = HtmlComposer.InsertJsonData(htmlError, null, CurrentMessageType?.Name);
                 var stream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(target));
                 return new WebResourceResponse(mimeType, ENCODING_UTF8, stream);
             }
