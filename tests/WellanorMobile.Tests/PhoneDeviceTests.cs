@@ -140,6 +140,10 @@ namespace WellanorMobile.Tests
                 mark = Mark();
                 Launcher.Command("answer ok Tag=04A1B2");
                 Assert.True(Host.WaitFor(() => Since(mark).Contains("[js] alert('04A1B2')")));
+                Launcher.Command("notify #action|barcode#func|readgeneralnfc");
+                mark = Mark();
+                Launcher.Command("answer cancel");
+                Assert.True(Host.WaitFor(() => Since(mark).Contains("[js] alert('')")));
             }, "com.wellanor.nfc");
         }
 
@@ -211,8 +215,8 @@ namespace WellanorMobile.Tests
         }
 
         /// <summary>
-        /// Answers the current browser's recognizer with the words; the media manager's and those of
-        /// earlier browsers (each stays subscribed) are cancelled.
+        /// Answers the current browser's recognizer with the words; the media manager's is cancelled.
+        /// Only the current browser listens: one prompt asks to speak.
         /// </summary>
         static void Speak(string words)
         {
@@ -221,6 +225,7 @@ namespace WellanorMobile.Tests
             browser.View.CallInterface("Xamarin", "Notify", "#action|camera#func|speech");
             Assert.True(Host.WaitFor(() => Since(mark).Contains("PROMPT=Speak now") && Since(mark).Contains("PROMPT=Bitte sprechen")));
             Host.Settle();
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(Since(mark), "PROMPT=Bitte sprechen"));
             while (Host.Pending != null)
             {
                 bool current = Host.Pending.RequestCode == 10 && Host.Pending.Requester == browser;
@@ -232,6 +237,8 @@ namespace WellanorMobile.Tests
         [Fact]
         public void SpokenCommandsOpenPagesDialAndFillTheComment()
         {
+            phone.Login(phone.Server.AddDriver());
+            phone.Logout();
             LoggedIn(() =>
             {
                 foreach (var (words, page) in new[] { ("Info", "info.html"), ("protokoll", "log.html"), ("startseite", "start.html") })
