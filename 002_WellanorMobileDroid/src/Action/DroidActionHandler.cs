@@ -481,8 +481,7 @@ namespace Wellanor.Mobile.Droid.Action
                 {
                     string fileSave = "";
                     if (!string.IsNullOrEmpty(filename))
-                        fileSave = (DateTime.Now.ToShortDateString() + "_" + DateTime.Now.ToShortTimeString()).Replace('/', '-').Replace(':', '-') + "_" +
-                                   filename;
+                        fileSave = Helpers.GenerateFileNameForImage(filename, "");
 
                     if ((int)Build.VERSION.SdkInt > 28)
                     {
