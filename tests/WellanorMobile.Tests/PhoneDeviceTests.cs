@@ -246,6 +246,7 @@ namespace WellanorMobile.Tests
                     Speak(words);
                     Assert.True(Host.WaitFor(() => Browser.View.Url == "http://mobility/" + page), words);
                 }
+                Host.Settle();
                 int mark = Mark();
                 Speak("support");
                 Speak("bemerkung");
